@@ -1,0 +1,13 @@
+namespace LanleVio.bean
+{
+    class Conn
+    {
+        public const int TCP = 0;
+        public const int DANTE = 1;
+        public static bool conn = false;
+        public static bool change = false;
+        public static int mode = 0;
+        public static bool IsDante = false;
+        public const int DEMO = 2;
+    }
+}
