@@ -31,7 +31,7 @@ namespace LanleVio
         /// Values for type. Every branch below treats any value other than DEV or CHANNEL as a
         /// group.
         /// </summary>
-        public const int DEV = 0;
+        public const int DEV = 0, TYPE_DEV = DEV;
         public const int CHANNEL = 1;
         public const int DCA = 2;
         public int type;

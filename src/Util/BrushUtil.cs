@@ -84,6 +84,7 @@ namespace LanleVio.Util
         public const int LINEAR_LIME = 8;
         public const int PURE_GRAY = 9;
         public const int ORANGE = 10;
+        public const int LEDRED = 11, LEDGREEN = 12, LIGHT_GREEN = 13, TEXT_GRAY = 14;
 
         /// <summary>
         /// 获取刷的颜色
@@ -94,7 +95,7 @@ namespace LanleVio.Util
         {
             // GRAY gives the gradient grayLinearBrush while PURE_GRAY gives the solid grayBrush,
             // and GREEN gives the gradient greenLinearBrush rather than the solid greenBrush. Any
-            // unmatched code, for example 11 or -1, falls through to black.
+            // unmatched code, for example 15 or -1, falls through to black.
             if (type == BLACK)
                 return blackBrush;
             else if (type == RED) //红色
@@ -116,6 +117,14 @@ namespace LanleVio.Util
                 return grayBrush;
             else if (type == ORANGE)
                 return orangeBrush;
+            else if (type == LEDRED)
+                return redBrush;
+            else if (type == LEDGREEN)
+                return limeBrush;
+            else if (type == LIGHT_GREEN)
+                return Brushes.LightGreen;
+            else if (type == TEXT_GRAY)
+                return Brushes.DarkGray;
             else return blackBrush;
         }
 

@@ -283,7 +283,7 @@ namespace LanleVio.Util
         /// <param name="MSG"></param>
         /// <param name="hCMD"></param>
         /// <param name="lCMD"></param>
-        public static void sendMsgWithoutData(string strClass, int MSG, int hCMD, int lCMD)
+        public static void sendMsgWithoutData(string strClass, int MSG, int hCMD, int lCMD = 0)
         {
             IntPtr handle = MessageHelper.FindWindow(strClass, null);
             if (handle == IntPtr.Zero)

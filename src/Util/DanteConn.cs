@@ -291,6 +291,7 @@ namespace LanleVio.Util
                 groupEP = new IPEndPoint(IPAddress.Parse(mulcaticastIP), mulcaticasPort);
                 client = new UdpClient(mulcaticasPort);
                 client.JoinMulticastGroup(IPAddress.Parse(mulcaticastIP), IPAddress.Parse(localIp));
+                client.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, IPAddress.Parse(localIp).GetAddressBytes());
                 client.BeginReceive(new AsyncCallback(ReceiveCallback), client);
             }
             catch (Exception e)

@@ -15,6 +15,7 @@ namespace LanleVio.Util
         private Socket udpSock_IP210 = null;
         private EndPoint remotePoint_IP210 = null;
         private const int Port_IP210 = 8000;
+        public static string broadcastIP = "255.255.255.255";
 
         private Socket udpSock_HAF11 = null;
         private const string Chek_CMD_HF11   = "HF-A11ASSISTHREAD";
@@ -112,7 +113,7 @@ namespace LanleVio.Util
             udpSock_IP210.Bind(localEp);
             udpSock_IP210.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast,1);
 
-            IPEndPoint point = new IPEndPoint(IPAddress.Broadcast, Port_IP210);
+            IPEndPoint point = new IPEndPoint(IPAddress.Parse(broadcastIP), Port_IP210);
 
             remotePoint_IP210 = (EndPoint)point;
         }
@@ -124,7 +125,7 @@ namespace LanleVio.Util
             udpSock_HAF11.Bind(localEp);
             udpSock_HAF11.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
 
-            IPEndPoint point = new IPEndPoint(IPAddress.Broadcast, Port_HAF11);
+            IPEndPoint point = new IPEndPoint(IPAddress.Parse(broadcastIP), Port_HAF11);
 
             remotePoint_HAF11 = (EndPoint)point;
         }

@@ -84,7 +84,7 @@ namespace LanleVio.util
             {
                 // Every command goes to this endpoint, which reaches all hosts on the local
                 // network at port 8000.
-                groupEP = new IPEndPoint(IPAddress.Parse("255.255.255.255"), 8000);
+                groupEP = new IPEndPoint(IPAddress.Parse(mulcaticastIP), mulcaticasPort);
                 //只監聽ip地址為pcaddress 的端口8000
                 //所有發往本地8000端口的UDP數據都會被這個Client接收到，接收是在BeginReceive()之後開始的，
                 //收到數據後由ReceiveCallback()回調函數執行後續的處理

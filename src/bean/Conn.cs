@@ -9,5 +9,6 @@ namespace LanleVio.bean
         public static int mode = 0;
         public static bool IsDante = false;
         public const int DEMO = 2;
+        public const int STANDALONE = TCP, ETH = TCP, CONN_RJ45 = TCP, CONN_TYPE_S2D = TCP, CONN_USB = DANTE, CONN_TYPE_DANTE = DANTE, CONN_TYPE_WIRE = DEMO, TEST = DEMO;
     }
 }

@@ -1,5 +1,6 @@
 using FFT;
 using Lib.Controls;
+using EQParam = FFT.EQParam;
 using LanleVio.bean;
 using LanleVio.page;
 using LanleVio.Util;
@@ -2200,9 +2201,9 @@ namespace LanleVio.bean
             int linkChPos = device.GetLinkPos(chPos);
             LimitEdit info = device.m_ChanelEdit[chPos].gateExpData;
             LimitEdit otherInfo = device.m_ChanelEdit[linkChPos].gateExpData;
-            info.limit_bypas = (int)datas[12];
-            info.limit_threshold = (int)datas[13];
-            info.limit_ratio = (int)datas[14];
+            info.limit_bypas = (byte)datas[12];
+            info.limit_threshold = (byte)datas[13];
+            info.limit_ratio = (byte)datas[14];
             info.limit_attack = (int)datas[15] * 0x100 + (int)datas[16] % 0x100;
             info.limit_release = (int)datas[17] * 0x100 + (int)datas[18] % 0x100;
 
@@ -2228,12 +2229,12 @@ namespace LanleVio.bean
             if (cmd == 71) chPos = datas[11] - 1; else chPos = datas[11] + 11;
             if (chPos < 0 || chPos >= device.m_ChanelEdit.Length || datas.Length < 20) return chPos;
             LimitEdit c = device.m_ChanelEdit[chPos].dynLimitData;
-            c.limit_threshold = (int)datas[12];
+            c.limit_threshold = (byte)datas[12];
             c.limit_attack = (int)datas[13] * 0x100 + (int)datas[14] % 0x100;
             c.limit_release = (int)datas[15] * 0x100 + (int)datas[16] % 0x100;
-            c.limit_ratio = (int)datas[17];
-            c.limit_gain = (int)datas[18];
-            c.limit_bypas = (int)datas[19];
+            c.limit_ratio = (byte)datas[17];
+            c.limit_gain = (byte)datas[18];
+            c.limit_bypas = (byte)datas[19];
             return chPos;
         }
 

@@ -14,6 +14,7 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using FFT;
 using Lib.Controls;
+using EQParam = FFT.EQParam;
 using LanleVio.bean;
 using Application = System.Windows.Application;
 using Path = System.Windows.Shapes.Path;

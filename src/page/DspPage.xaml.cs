@@ -1,5 +1,6 @@
 using FFT;
 using Lib.Controls;
+using EQParam = FFT.EQParam;
 using LanleVio.bean;
 using LanleVio.common;
 using LanleVio.Util;

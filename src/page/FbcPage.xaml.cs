@@ -12,6 +12,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using Matrix = LanleVio.bean.Matrix;
 
 namespace LanleVio.page
 {
