@@ -92,12 +92,12 @@ namespace LanleVio
             }
             else
             {
-                Device mainDev = devManager.GetMainDev(devManager.curDevPos);
-                if (mainDev == null)
+                if (devManager.curDevPos < 0)
                 {
                     MessageBox.Show("Please select one main system first !");
                     return;
                 }
+                Device mainDev = devManager.GetMainDev(devManager.curDevPos);
                 if (devManager.devMap.ContainsKey(mainDev.Ip) && devManager.devMap[mainDev.Ip].Any(d => d.LDevId == id))
                 {
                     MessageBox.Show("This device id already exists !");

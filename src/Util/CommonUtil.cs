@@ -182,10 +182,8 @@ namespace LanleVio.Util
 
         public static void Echo(DispatcherObject obj, Action action)
         {
-            obj.Dispatcher.InvokeAsync(delegate
-            {
-                action();
-            });
+            // Same queueing as InvokeAsync (Normal priority); this overload is also the one Mono's dispatcher has.
+            obj.Dispatcher.BeginInvoke(DispatcherPriority.Normal, action);
         }
         /// <summary>
         /// 延迟执行任务
