@@ -1268,7 +1268,7 @@ namespace LanleVio.page
             tempEq.ByPass = srcEq.ByPass;
             tempEq.TypeIndex = srcEq.TypeIndex;
             tempEq.QValue = srcEq.QValue;
-            tempEq.TypeFilter = tempEq.TypeFilter;
+            tempEq.TypeFilter = srcEq.TypeFilter;
 
             return tempEq;
         }
