@@ -1623,7 +1623,7 @@ namespace LanleVio.bean
             {
                 for (int j = 0; j < devManager.allPreLists[i].DevList.Count; j++)
                 {
-                    device = devManager.allPreLists[i].DevList[j];
+                    Device device = devManager.allPreLists[i].DevList[j];
                     if (devID == device.DeviceId)
                     {
                         if (devManager.isSaveAll) device.IsRecall = true;
@@ -1898,7 +1898,7 @@ namespace LanleVio.bean
 
         public void FreshRecallSceneAutoMix(Device device,byte[] datas,int index) {
             index += 2;
-            device.autoMix.autoMixTime = (datas[index++] / 100) + (datas[index++]);
+            device.autoMix.autoMixTime = (datas[index++] * 100) + (datas[index++]);
             index++;
             device.autoMix.autoMixPower = datas[index++];
             for (int i = 0; i < 24; i++) {

@@ -39,6 +39,10 @@ namespace DeviceStandIn
         public readonly byte[][] Presets = new byte[24][];
         public readonly byte[] PresetNames = Frame(516, APP_MAIN, 0, 0x61);
         public readonly byte[][] Emergency = { new byte[192], new byte[192] };
+        // Dante routing (0x06 layout, protocol.md 4.9): [300..427] subscribed channels, [428..683] subscribed devices,
+        // [684..691] third-party flags; own name "<DanteName>-<id>" and the 8 tx/rx names are filled in when sent.
+        public string DanteName = "DANTE-UNIT";
+        public readonly byte[] Routes = Frame(697, APP_MAIN, 0, 0x06), RouteOn = new byte[8];
         public readonly List<SubDevice> Subs = new List<SubDevice>();
 
         readonly Dictionary<string, byte[]> parts = new Dictionary<string, byte[]>();
@@ -131,7 +135,7 @@ namespace DeviceStandIn
         {
             for (int b = 0; b < 10; b++)
             {
-                int o = Band(ch, b), fr = b == 8 ? 0 : b == 9 ? 300 : 40 + 30 * b;
+                int o = Band(ch, b), fr = b == 8 ? 0 : b == 9 ? 300 : 50 + 30 * b;
                 s[o] = (byte)(b < 8 ? 1 : 0); s[o + 1] = 36; s[o + 2] = 35; s[o + 3] = (byte)(fr / 100); s[o + 4] = (byte)(fr % 100);
                 s[o + 5] = (byte)(ch < 12 && b >= 5 && b < 8 ? 1 : 0);
             }
@@ -399,6 +403,22 @@ namespace DeviceStandIn
             Scene[VERSION] = v;
         }
 
+        void Route(int rx, byte on, byte[] f, int ch, int dev, int devLen)
+        {
+            RouteOn[rx] = on;
+            Array.Copy(f, ch, Routes, 300 + 16 * rx, 16);
+            Array.Clear(Routes, 428 + 32 * rx, 32);
+            Array.Copy(f, dev, Routes, 428 + 32 * rx, devLen);
+        }
+
+        byte[] RouteTable()
+        {
+            byte[] r = (byte[])Routes.Clone();
+            Put(r, 11, DanteName + "-" + Convert.ToInt32(H.ToString("X2") + "00"), 32, 0);
+            for (int i = 0; i < 8; i++) { Put(r, 44 + 16 * i, "D-OUT0" + (i + 1), 16, 0); Put(r, 172 + 16 * i, "D-IN0" + (i + 1), 16, 0); }
+            return r;
+        }
+
         void PresetName(int p, byte[] scene)
         {
             Array.Clear(PresetNames, 31 + 20 * p, 20);
@@ -463,6 +483,19 @@ namespace DeviceStandIn
                     Send(tcp, next);
                     return;
                 case 0xAA: parts.Clear(); got.Clear(); return;
+                case 0x07: Send(tcp, RouteTable()); return;
+                case 0x8D:
+                    Route(p, f[12], f, 13, 29, 31);
+                    byte[] one = Frame(65, APP_MAIN, 0, 0x8D);
+                    one[11] = f[11]; one[12] = RouteOn[p];
+                    Array.Copy(Routes, 300 + 16 * p, one, 13, 16);
+                    Array.Copy(Routes, 428 + 32 * p, one, 29, 31);
+                    Send(tcp, one);
+                    return;
+                case 0xB4: // no reply: the program has no handler for it and reads the table back with 0x07
+                    for (int k = 0; k < 8; k++) Route(k, f[12 + 49 * k], f, 13 + 49 * k, 29 + 49 * k, Math.Min(32, f.Length - 34 - 49 * k));
+                    if (f.Length == 417) Array.Copy(f, 404, Routes, 684, 8);
+                    return;
             }
             if (!Io(f, true)) return;
             byte[] r = (byte[])f.Clone();
@@ -495,7 +528,11 @@ namespace DeviceStandIn
                         if (w) { Scene[Ch(i) + 81] = (byte)(f[11 + i] >> 4 & 1); Scene[Ch(i + 12) + 74] = (byte)(f[11 + i] & 1); }
                         else f[11 + i] = (byte)(Scene[Ch(i) + 81] << 4 | Scene[Ch(i + 12) + 74]);
                     break;
-                case 0xB5: X(13, LINK + f[12] + (a == 0x7C ? 12 : 0)); break;
+                case 0xB5: // a stereo pair: the partner (even/odd) takes the same link flag
+                    int lk = f[12] + (a == 0x7C ? 12 : 0);
+                    X(13, LINK + lk);
+                    if (w) Scene[LINK + (lk ^ 1)] = f[13];
+                    break;
                 case 0xA8: if (w) VolPriority = f[11]; else f[11] = VolPriority; break;
                 case 0x4E:
                     o = MATRIX + 22 * (a - 1);

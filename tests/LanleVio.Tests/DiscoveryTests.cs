@@ -1,5 +1,9 @@
 using System;
+using System.Linq;
+using System.Net;
 using System.Threading;
+using CommLibrary.src.main;
+using DeviceStandIn;
 using LanleVio.bean;
 using LanleVio.util;
 using LanleVio.Util;
@@ -11,12 +15,259 @@ namespace LanleVio.Tests
     public class DiscoveryTests
     {
         readonly DeviceFixture fx;
-        readonly DeviceManager devManager = DeviceManager.getInstance();
+        static readonly DeviceManager devManager = DeviceManager.getInstance();
+        static readonly Connect connect = Connect.getInstance();
+        static readonly DanteConn danteConn = DanteConn.getInstance();
+        static readonly Command command = Command.getInstance();
+        static readonly ReceiveConverter recConverter = ReceiveConverter.getInstance();
+        static readonly Frames danteFrames = new Frames();
         public DiscoveryTests(DeviceFixture fx) { this.fx = fx; }
 
         /// <summary>J7 mode 0: the UDP scan finds the unit, the quick TCP session reads its records (as MainWindow joins them).</summary>
         [Fact]
         public void Scan_finds_the_main_unit_and_its_sub_devices()
+        {
+            ScanTcp(fx);
+            Assert.Single(devManager.listMainDev);
+            Assert.Equal(DeviceManager.A8_ID, devManager.listMainDev[0].AppId);
+            Assert.Equal(5, devManager.devMap[DeviceFixture.DevIp].Count);
+        }
+
+        /// <summary>J8 mode 0: TCP to port 5000, the heartbeat's 0x52 reply lists the sub-devices, which go online.</summary>
+        [Fact]
+        public void Connect_mode0_heartbeat_reply_marks_sub_devices_online()
+        {
+            Device main = ConnectTcp(fx);
+            var subs = devManager.devMap[main.Ip].Skip(1).ToList();
+            subs.ForEach(s => s.Online = 0);
+            var frames = new Frames();
+            connect.onReceiveEvent += frames.Feed;
+            try
+            {
+                byte[] ack = frames.Wait(Command.F_Ack, 5000);
+                recConverter.convertAckData(ack);
+                recConverter.IdentyOnlineStatus();
+            }
+            finally { connect.onReceiveEvent -= frames.Feed; }
+            Assert.Equal(4, subs.Count);
+            Assert.All(subs, s => Assert.Equal(1, s.Online));
+        }
+
+        /// <summary>J17 mode 0: CMD_RECALL, the 0x60 scene goes through convertAllSavePreset + convertCurrentSceneData (MainWindow ack 96).</summary>
+        [Fact]
+        public void Recall_mode0_brings_the_units_scene_into_the_device()
+        {
+            Device main = ConnectTcp(fx);
+            lock (fx.Dev) fx.Dev.Scene[StandIn.MATRIX + 22 * 2 + 5] = 77;
+            byte[] f = Ask(command.CMD_RECALL(main), Command.F_CURRENT_SCEN);
+            int hDevId = f[7] + f[8];
+            recConverter.convertAllSavePreset(hDevId);
+            recConverter.convertCurrentSceneData(hDevId, f);
+            Assert.Equal(77, main.matrix.Gain[2][5]);
+        }
+
+        /// <summary>J14 mode 0: CMD_CONFIG_ID, reply 156 -> convertConfigIDData gives the unit and its sub-devices the new ID.</summary>
+        [Fact]
+        public void Config_id_mode0_changes_the_units_and_sub_devices_ids()
+        {
+            Device main = ConnectTcp(fx);
+            int old = main.ConfigId;
+            try
+            {
+                SetId(main, 12);
+                Assert.Equal(0x12, fx.Dev.H);
+                Assert.Equal("1200", main.StrDevId);
+                Assert.All(devManager.devMap[main.Ip].Skip(1), s => Assert.Equal(0x12, s.HDevId));
+            }
+            finally { SetId(main, old); }
+            Assert.Equal(old, main.ConfigId);
+        }
+
+        void SetId(Device main, int id)
+        {
+            main.ConfigId = id;
+            connect.FreshAckLock(true);
+            try { recConverter.convertConfigIDData(fx.Ui, main.Ip, Ask(command.CMD_CONFIG_ID(main), Command.F_CONFIG_ID)); }
+            finally { connect.FreshAckLock(false); }
+        }
+
+        /// <summary>J15: sendStaticIp through UdpConn (bound to localIp:8000); the unit's reply has [10] = 188 and it keeps the new address.</summary>
+        [Fact]
+        public void Static_ip_is_answered_with_188_and_kept_by_the_unit()
+        {
+            Device main = ConnectTcp(fx);
+            byte[] oldNet = (byte[])fx.Dev.NetInfo.Clone();
+            var udp = UdpConn.getInstance();
+            var got = new System.Collections.Concurrent.BlockingCollection<(string ip, byte[] d)>();
+            UdpConn.onReceive h = (ip, d, e) => got.Add((ip, d));
+            udp.init(devManager.localIp);
+            udp.StartConnect();
+            udp.onReceiveEvent += h;
+            try
+            {
+                main.IpType = 1;
+                main.SendIpAddrs = new byte[] { 10, 1, 2, 3 };
+                main.SubMasks = new byte[] { 255, 255, 0, 0 };
+                main.Gates = new byte[] { 10, 1, 0, 1 };
+                byte[] cmd = command.sendStaticIp(main);
+                // The window broadcasts, so the PC's own copy comes back to it first; on loopback the test sends that copy itself.
+                udp.client.Send(cmd, cmd.Length, new IPEndPoint(IPAddress.Parse(devManager.localIp), UdpConn.mulcaticasPort));
+                udp.NotifySendThread(cmd);
+                (string ip, byte[] d) reply;
+                do Assert.True(got.TryTake(out reply, 3000)); while (reply.ip != DeviceFixture.DevIp);
+                Assert.Equal(188, reply.d[10]);
+                Assert.Equal(fx.Dev.Mac, reply.d.Skip(12).Take(6));
+                Assert.Equal(new byte[] { 10, 1, 2, 3 }, fx.Dev.NetInfo.Skip(33).Take(4));
+            }
+            finally
+            {
+                udp.onReceiveEvent -= h;
+                udp.closeSocket();
+                lock (fx.Dev) oldNet.CopyTo(fx.Dev.NetInfo, 0);
+            }
+        }
+
+        /// <summary>J71 mode 0: CMD_RECALL addressed to a wall panel (FreshDevice(sub)) -> convertRcPageRecallData.</summary>
+        [Fact]
+        public void Sub_device_recall_reads_the_panels_settings()
+        {
+            Device main = ConnectTcp(fx);
+            Device panel = Sub(DeviceManager.RVA_200_ID);
+            SubDevice s = fx.Dev.Subs.First(x => x.AppId == StandIn.APP_PANEL);
+            byte old = s.Recall[11 + 7];
+            lock (fx.Dev) s.Recall[11 + 7] = 0;
+            try
+            {
+                Pick(panel);
+                byte[] f = SubAsk(panel, command.CMD_RECALL(), Command.F_CURRENT_SCEN);
+                recConverter.convertRcPageRecallData(fx.Ui, f[5] * 0x100 + f[6], f[7] + f[8], f);
+            }
+            finally { lock (fx.Dev) s.Recall[11 + 7] = old; command.FreshDevice(main); }
+            Assert.Equal(0, panel.Rva200_Status[7]);
+            Assert.Equal(System.Text.Encoding.ASCII.GetString(s.Recall, s.NameAt, 16).Trim(), panel.DeviceName);
+        }
+
+        /// <summary>J76 mode 0: CMD_LOAD_RcPage uploads the panel's selections; the unit acks 93 and a recall reads them back.</summary>
+        [Fact]
+        public void Sub_device_upload_is_acked_and_read_back()
+        {
+            Device main = ConnectTcp(fx);
+            Device panel = Sub(DeviceManager.RVA_200_ID);
+            SubDevice s = fx.Dev.Subs.First(x => x.AppId == StandIn.APP_PANEL);
+            byte[] before = (byte[])s.Recall.Clone();
+            try
+            {
+                Pick(panel);
+                panel.Rva200_Status = Enumerable.Repeat(1, 36).ToArray();
+                panel.Rva200_Status[30] = 0;
+                panel.TempDevName = "HALL";
+                byte[] ack = SubAsk(panel, command.CMD_LOAD_RcPage(panel, panel.lockMode), Command.F_Ack, f => f[6] == DeviceManager.RVA_200_ID);
+                Assert.Equal(Command.F_PC_LOAD_PRESET, ack[12]);
+                panel.Rva200_Status[30] = 1;
+                byte[] f2 = SubAsk(panel, command.CMD_RECALL(), Command.F_CURRENT_SCEN);
+                recConverter.convertRcPageRecallData(fx.Ui, DeviceManager.RVA_200_ID, f2[7] + f2[8], f2);
+                Assert.Equal(0, panel.Rva200_Status[30]);
+                Assert.Equal("HALL", panel.DeviceName);
+            }
+            finally { lock (fx.Dev) before.CopyTo(s.Recall, 0); command.FreshDevice(main); }
+        }
+
+        /// <summary>J80/J81 mode 0: CMD_SUB_LOCK (reply 178 -> convertSubLock) and CMD_RPM_NEW_PASS (reply 192 -> convertRpmNewPass).</summary>
+        [Fact]
+        public void Sub_device_lock_and_paging_station_password()
+        {
+            Device main = ConnectTcp(fx);
+            Device panel = Sub(DeviceManager.RVA_200_ID), pager = Sub(DeviceManager.RPM200_ID);
+            try
+            {
+                Pick(panel);
+                byte[] l = SubAsk(panel, command.CMD_SUB_LOCK(0, panel.GetSendSubLockFlag(1, 1)), Command.F_SUB_LOCK);
+                recConverter.convertSubLock(l, DeviceManager.RVA_200_ID, l[7] + l[8]);
+                Assert.Equal(1, panel.lockMode);
+                Assert.Equal(1, panel.lockFlag);
+                Pick(pager);
+                byte[] p = SubAsk(pager, command.CMD_RPM_NEW_PASS(pager, new byte[] { (byte)'4', (byte)'3', (byte)'2', (byte)'1' }), Command.F_RPM_NEW_PASS);
+                recConverter.convertRpmNewPass(p, p[7] + p[8]);
+                Assert.Equal("4321", pager.password);
+                Assert.Equal("4321", string.Concat(fx.Dev.Subs.First(x => x.AppId == StandIn.APP_PAGER).Recall.Skip(1319).Take(4).Select(b => (char)b)));
+            }
+            finally
+            {
+                Pick(panel);
+                SubAsk(panel, command.CMD_SUB_LOCK(0, 0x10), Command.F_SUB_LOCK);
+                Pick(pager);
+                SubAsk(pager, command.CMD_RPM_NEW_PASS(pager, new byte[] { 0x30, 0x30, 0x30, 0x30 }), Command.F_RPM_NEW_PASS);
+                command.FreshDevice(main);
+            }
+        }
+
+        /// <summary>J7 mode 1: DANTE_ALL_INFO on the group, the 0x03 replies through DanteReceiveConverter.ConvertBytes fill devMap/listMainDev.</summary>
+        [Fact]
+        public void Scan_mode1_finds_the_unit_and_its_sub_devices()
+        {
+            devManager.ClearAll();
+            devManager.curDevPos = -1;
+            devManager.curDevice = devManager.GetMainDev(-1);
+            ScanDante(fx);
+            Device main = devManager.listMainDev.Single(d => d.Ip == DeviceFixture.DevIp);
+            Assert.Equal("0100", main.StrDevId);
+            Assert.Equal(5, devManager.devMap[DeviceFixture.DevIp].Count);
+        }
+
+        /// <summary>J17 mode 1: CMD_RECALL + CheckResend(0); the scene comes back in 9 cut packets, is reassembled and reaches the Device.</summary>
+        [Fact]
+        public void Recall_mode1_reassembles_the_cut_scene()
+        {
+            Device main = ConnectDante(fx);
+            lock (fx.Dev) fx.Dev.Scene[StandIn.MATRIX + 22 * 4 + 1] = 66;
+            var pages = new Pages(PageType.MAIN_WINDOW);
+            Command.Is_Recall_All_Data = true;
+            danteConn.NotifySendThread(command.CMD_RECALL());
+            danteConn.CheckResend(0, command.CMD_RECALL(), 20000);
+            pages.Wait(PageType.MAIN_WINDOW, MsgWhat.AS_RECALL, 6000);
+            Assert.Equal(66, main.matrix.Gain[4][1]);
+            Assert.True(SpinWait.SpinUntil(() => !danteConn.getResendFlag(0), 2000));
+        }
+
+        /// <summary>J83 mode 1: DanteRoutPage's single route (0x8D, echoed -> convertDanteRoutSingleData).</summary>
+        [Fact]
+        public void Dante_single_route_is_echoed_into_the_device()
+        {
+            Device main = ConnectDante(fx);
+            var pages = new Pages(PageType.DANTE_ROUT_PAGE);
+            string me = devManager.danteName + "-" + Convert.ToInt32(main.StrDevId);
+            danteConn.NotifySendMulThread(command.CMD_CHANGE_DAN_ROUT(main, 1, 1, "D-OUT04", me));
+            pages.Wait(PageType.DANTE_ROUT_PAGE, MsgWhut.CR_DANTE_ROUT_DATA);
+            Assert.Equal("D-OUT04@@" + me, main.routConnDevInfo[1]);
+        }
+
+        /// <summary>J82/J83 mode 1: CMD_CHANGE_ALL_ROUT saves all 8 routes; CMD_DANTE_ROUT_RECALL reads the 697-byte table back in 2 cut packets.</summary>
+        [Fact]
+        public void Dante_routes_saved_and_read_back()
+        {
+            Device main = ConnectDante(fx);
+            fx.Dev.DanteName = devManager.danteName;
+            string me = devManager.danteName + "-" + Convert.ToInt32(main.StrDevId);
+            var status = new int[8];
+            var devs = new string[8];
+            var chs = new string[8];
+            status[6] = 1; devs[6] = me; chs[6] = "D-OUT02";
+            var pages = new Pages(PageType.DANTE_ROUT_PAGE);
+            danteConn.NotifySendMulThread(command.CMD_CHANGE_ALL_ROUT(main, status, devs, chs));
+            Thread.Sleep(600);
+            danteConn.NotifySendThread(command.CMD_DANTE_ROUT_RECALL());
+            danteConn.CheckResend(11, command.CMD_DANTE_ROUT_RECALL(), 4000);
+            pages.Wait(PageType.DANTE_ROUT_PAGE, MsgWhat.AS_DANTE_ROUT_AUTO_MAP_SERACH);
+            Assert.Equal("D-OUT02", main.RoutChName[6]);
+            Assert.Equal(me, main.RoutDevName[6]);
+            Assert.Equal("", main.RoutChName[0]);
+            Assert.Equal(1, main.danteRoutDic[main.DeviceId][6][1]);
+            Assert.True(SpinWait.SpinUntil(() => !danteConn.getResendFlag(11), 2000));
+        }
+
+        // ---- shared setup: the steps MainWindow/pages take, quick when already done ----
+
+        internal static void ScanTcp(DeviceFixture fx)
         {
             Conn.mode = Conn.TCP;
             devManager.ClearAll();
@@ -47,12 +298,125 @@ namespace LanleVio.Tests
             fast.init();
             fast.startTcpConn();
             for (int i = 0; i < 5; i++)
-                ReceiveConverter.getInstance().convertMatrixDev(fx.Ui, DeviceFixture.DevIp, frames.Wait(3));
+                recConverter.convertMatrixDev(fx.Ui, DeviceFixture.DevIp, frames.Wait(3));
             Assert.True(done.Wait(6000));
             fx.Flush();
-            Assert.Single(devManager.listMainDev);
-            Assert.Equal(DeviceManager.A8_ID, devManager.listMainDev[0].AppId);
-            Assert.Equal(5, devManager.devMap[DeviceFixture.DevIp].Count);
+        }
+
+        static Device Main() => devManager.listMainDev.FirstOrDefault(d => d.Ip == DeviceFixture.DevIp);
+
+        /// <summary>DeviceInfoPage.PrepareToConnDevice: the unit becomes the current device of Command and ReceiveConverter.</summary>
+        static Device Select(Device main)
+        {
+            devManager.curDevPos = devManager.listMainDev.IndexOf(main);
+            devManager.curDevice = main;
+            command.FreshDevice(main);
+            recConverter.FreshDevice(main);
+            return main;
+        }
+
+        /// <summary>The unit found (by a mode-0 scan unless already known) and selected.</summary>
+        internal static Device Selected(DeviceFixture fx)
+        {
+            if (Main() == null || devManager.devMap[DeviceFixture.DevIp].Count != 5) ScanTcp(fx);
+            return Select(Main());
+        }
+
+        /// <summary>Mode 0 connect (MainWindow case 190 + DelayTcpConn + onConnectStatusEvent).</summary>
+        internal static Device ConnectTcp(DeviceFixture fx)
+        {
+            Conn.mode = Conn.TCP;
+            Device main = Selected(fx);
+            var s = connect.getSocket();
+            if (connect.conn && s != null && ((IPEndPoint)s.RemoteEndPoint).Address.ToString() == main.Ip) return main;
+            connect.closeSocket();
+            var started = new ManualResetEventSlim();
+            Connect.onConnectStatus on = (ok, e) => { if (ok) connect.startTcpConn(devManager.devMap[devManager.curDevice.Ip]); started.Set(); };
+            connect.onConnectStatusEvent += on;
+            try
+            {
+                // DelayTcpConn also calls startTcpConn right after init; that start only does anything when it loses the
+                // race with the connect (its loops end while conn is false), so the test leaves it to onConnectStatusEvent.
+                connect.init(main.Ip);
+                main.MeterFlag = 1;
+                connect.NotifySendThread(command.CMD_STOP_METER(1), true, 1500);
+                Assert.True(started.Wait(3000));
+            }
+            finally { connect.onConnectStatusEvent -= on; }
+            Assert.True(connect.conn);
+            return main;
+        }
+
+        /// <summary>Sends a frame on the TCP link and waits for the reply with that function code.</summary>
+        static byte[] Ask(byte[] cmd, int code, Func<byte[], bool> ok = null)
+        {
+            var frames = new Frames();
+            connect.onReceiveEvent += frames.Feed;
+            try
+            {
+                connect.NotifySendThread(cmd);
+                DateTime end = DateTime.Now.AddSeconds(5);
+                while (true)
+                {
+                    byte[] f = frames.Wait(code, Math.Max(1, (int)(end - DateTime.Now).TotalMilliseconds));
+                    if (ok == null || ok(f)) return f;
+                }
+            }
+            finally { connect.onReceiveEvent -= frames.Feed; }
+        }
+
+        static Device Sub(int appId) => devManager.devMap[DeviceFixture.DevIp].First(d => d.AppId == appId);
+
+        /// <summary>Selecting a sub-device (DeviceConfigPage, RcPage): Command addresses it from then on.</summary>
+        static void Pick(Device sub)
+        {
+            devManager.curSubDevice = sub;
+            command.FreshDevice(sub);
+        }
+
+        static byte[] SubAsk(Device sub, byte[] cmd, int code, Func<byte[], bool> ok = null) => Ask(cmd, code, ok ?? (f => f[6] == sub.AppId));
+
+        /// <summary>MainWindow.initDante + OnReceiveDanteEvent/RecByte_Dante (framing, XOR check) -> DanteReceiveConverter.ConvertBytes.</summary>
+        internal static void DanteUp(DeviceFixture fx)
+        {
+            if (danteConn.conn) return;
+            danteConn.init(devManager.localIp);
+            danteConn.StartConnect(true);
+            danteConn.onReceiveEvent += (ip, d, e) =>
+            {
+                if (Conn.mode != Conn.DANTE) return;
+                lock (danteFrames)
+                {
+                    danteFrames.Feed(ip, d, e);
+                    while (danteFrames.Got.TryTake(out byte[] f))
+                    {
+                        if (f.Aggregate(0, (x, b) => x ^ b) != 0 && f[10] != 0xA9) { danteConn.Send_Check_Sum_Error(f[10]); continue; }
+                        DanteReceiveConverter.getInstance().ConvertBytes(fx.Ui, ip, f);
+                    }
+                }
+            };
+        }
+
+        internal static void ScanDante(DeviceFixture fx)
+        {
+            Conn.mode = Conn.DANTE;
+            DanteUp(fx);
+            Command.Is_Scaning = true;
+            danteConn.NotifySendMulThread(command.DANTE_ALL_INFO(devManager.logo), 8);
+            for (int i = 0; i < 50 && (Main() == null || devManager.devMap[DeviceFixture.DevIp].Count < 5); i++) { Thread.Sleep(100); fx.Flush(); }
+            Command.Is_Scaning = false;
+            Assert.NotNull(Main());
+        }
+
+        /// <summary>Mode 1 connect (MainWindow case 190): the unit's list feeds DanteConn's heartbeat.</summary>
+        internal static Device ConnectDante(DeviceFixture fx)
+        {
+            Conn.mode = Conn.DANTE;
+            DanteUp(fx);
+            if (Main() == null || devManager.devMap[DeviceFixture.DevIp].Count != 5) ScanDante(fx);
+            Device main = Select(Main());
+            danteConn.ResetDevList(devManager.devMap[main.Ip]);
+            return main;
         }
     }
 }
