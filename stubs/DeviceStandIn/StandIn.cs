@@ -175,7 +175,7 @@ namespace DeviceStandIn
             Put(s, INFO, "MATRIX", 16);
             Put(s, PASSWORD, "DZ880000", 8);
             Array.Clear(Presets, 0, Presets.Length);
-            Array.Clear(PresetNames, 11, 500);
+            for (int p = 0; p < Presets.Length; p++) PresetName(p, null);
         }
 
         public static StandIn Start(string ip, string group = null)
@@ -423,6 +423,7 @@ namespace DeviceStandIn
         {
             Array.Clear(PresetNames, 31 + 20 * p, 20);
             if (scene != null) Array.Copy(scene, 11, PresetNames, 31 + 20 * p, 16);
+            else Put(PresetNames, 31 + 20 * p, "Empty", 5);   // an empty slot is named as the program names it
         }
 
         void MainUnit(Socket tcp, byte[] f)

@@ -42,65 +42,12 @@ namespace LanleVio.Tests
 
         public void Dispose() => connect.onReceiveEvent -= frames.Feed;
 
-        // Scan (as DiscoveryTests), select the unit (DeviceInfoPage.PrepareToConnDevice), open the TCP
-        // session (MainWindow.DelayTcpConn / onConnectStatusEvent) and recall the scene (J17) so the
-        // model starts as the unit is. Steps already done are skipped.
+        // Connect as the program does (Session), then recall the scene (J17) so the model starts as the unit is.
         Device Connected()
         {
-            string ip = DeviceFixture.DevIp;
-            Conn.mode = Conn.TCP;
-            if (!devManager.devMap.ContainsKey(ip) || !devManager.listMainDev.Any(d => d.Ip == ip && d.HDevId == fx.Dev.H)) Scan(ip);
-            Device dev = devManager.listMainDev.First(d => d.Ip == ip);
-            devManager.curDevPos = devManager.listMainDev.IndexOf(dev);
-            devManager.curDevice = dev;
-            command.FreshDevice(dev);
-            rec.FreshDevice(dev);
-            Socket s = connect.getSocket();
-            if (!connect.conn || s == null || ((IPEndPoint)s.RemoteEndPoint).Address.ToString() != ip)
-            {
-                connect.closeSocket();
-                Thread.Sleep(100); // lets the old session's loops see the closed socket
-                var up = new ManualResetEventSlim();
-                Connect.onConnectStatus on = (c, e) => { if (c) up.Set(); };
-                connect.onConnectStatusEvent += on;
-                connect.init(ip);
-                bool ok = up.Wait(3000);
-                connect.onConnectStatusEvent -= on;
-                Assert.True(ok, "no TCP session");
-                connect.startTcpConn(devManager.devMap[ip]);
-            }
+            Device dev = Session.ConnectTcp(fx);
             Recall();
             return dev;
-        }
-
-        void Scan(string ip)
-        {
-            devManager.ClearAll();
-            var scanner = ScannerUtil.getInstance();
-            var end = new ManualResetEventSlim();
-            ScannerUtil.onDeviceScan found = (from, d, e) =>
-            {
-                if (d[5] == 0x0d && d[23] == 0x01 && d[24] == 0x20 && d[25] == 0x11)
-                    devManager.AddMapUdpNetInfo(from, new Device { Ip = from, IpType = d[16] });
-                devManager.AddIpAddress(from);
-            };
-            ScannerUtil.onEndScan ended = e => end.Set();
-            scanner.onUDPScanEvent += found;
-            scanner.onEndScanEvent += ended;
-            scanner.initSocket();
-            scanner.start();
-            bool done = end.Wait(5000);
-            scanner.onUDPScanEvent -= found;
-            scanner.onEndScanEvent -= ended;
-            Assert.True(done && devManager.ipLists.Contains(ip), "scan found no unit");
-            var fast = new Frames();
-            devManager.AddMapByte(ip);
-            var tcp = new FastTcpUtil(ip);
-            tcp.onFastReceiveEvent += fast.Feed;
-            tcp.init();
-            tcp.startTcpConn();
-            for (int i = 0; i < 1 + fx.Dev.Subs.Count; i++) rec.convertMatrixDev(fx.Ui, ip, fast.Wait(3));
-            fx.Flush();
         }
 
         // MainWindow.ConvertData case 96 (hDevId = bytes 7 + 8).

@@ -8,6 +8,7 @@ using LanleVio.bean;
 using LanleVio.util;
 using LanleVio.Util;
 using Xunit;
+using static LanleVio.Tests.Session;
 
 namespace LanleVio.Tests
 {
@@ -20,7 +21,6 @@ namespace LanleVio.Tests
         static readonly DanteConn danteConn = DanteConn.getInstance();
         static readonly Command command = Command.getInstance();
         static readonly ReceiveConverter recConverter = ReceiveConverter.getInstance();
-        static readonly Frames danteFrames = new Frames();
         public DiscoveryTests(DeviceFixture fx) { this.fx = fx; }
 
         /// <summary>J7 mode 0: the UDP scan finds the unit, the quick TCP session reads its records (as MainWindow joins them).</summary>
@@ -80,7 +80,7 @@ namespace LanleVio.Tests
                 Assert.All(devManager.devMap[main.Ip].Skip(1), s => Assert.Equal(0x12, s.HDevId));
             }
             finally { SetId(main, old); }
-            Assert.Equal(old, main.ConfigId);
+            Assert.Equal(Convert.ToInt32(old.ToString(), 16), fx.Dev.H);
         }
 
         void SetId(Device main, int id)
@@ -97,6 +97,7 @@ namespace LanleVio.Tests
         {
             Device main = ConnectTcp(fx);
             byte[] oldNet = (byte[])fx.Dev.NetInfo.Clone();
+            int oldType = main.IpType;
             var udp = UdpConn.getInstance();
             var got = new System.Collections.Concurrent.BlockingCollection<(string ip, byte[] d)>();
             UdpConn.onReceive h = (ip, d, e) => got.Add((ip, d));
@@ -124,6 +125,7 @@ namespace LanleVio.Tests
                 udp.onReceiveEvent -= h;
                 udp.closeSocket();
                 lock (fx.Dev) oldNet.CopyTo(fx.Dev.NetInfo, 0);
+                main.IpType = oldType;
             }
         }
 
@@ -144,7 +146,7 @@ namespace LanleVio.Tests
             }
             finally { lock (fx.Dev) s.Recall[11 + 7] = old; command.FreshDevice(main); }
             Assert.Equal(0, panel.Rva200_Status[7]);
-            Assert.Equal(System.Text.Encoding.ASCII.GetString(s.Recall, s.NameAt, 16).Trim(), panel.DeviceName);
+            Assert.Equal(System.Text.Encoding.ASCII.GetString(s.Recall, s.NameAt, 16).Trim('\0', ' '), panel.DeviceName);
         }
 
         /// <summary>J76 mode 0: CMD_LOAD_RcPage uploads the panel's selections; the unit acks 93 and a recall reads them back.</summary>
@@ -263,160 +265,6 @@ namespace LanleVio.Tests
             Assert.Equal("", main.RoutChName[0]);
             Assert.Equal(1, main.danteRoutDic[main.DeviceId][6][1]);
             Assert.True(SpinWait.SpinUntil(() => !danteConn.getResendFlag(11), 2000));
-        }
-
-        // ---- shared setup: the steps MainWindow/pages take, quick when already done ----
-
-        internal static void ScanTcp(DeviceFixture fx)
-        {
-            Conn.mode = Conn.TCP;
-            devManager.ClearAll();
-            var scanner = ScannerUtil.getInstance();
-            var end = new ManualResetEventSlim();
-            ScannerUtil.onDeviceScan found = (ip, d, e) =>
-            {
-                if (d[5] == 0x0d && d[23] == 0x01 && d[24] == 0x20 && d[25] == 0x11)
-                    devManager.AddMapUdpNetInfo(ip, new Device { Ip = ip, IpType = d[16] });
-                devManager.AddIpAddress(ip);
-            };
-            ScannerUtil.onEndScan ended = e => end.Set();
-            scanner.onUDPScanEvent += found;
-            scanner.onEndScanEvent += ended;
-            scanner.initSocket();
-            scanner.start();
-            Assert.True(end.Wait(5000));
-            scanner.onUDPScanEvent -= found;
-            scanner.onEndScanEvent -= ended;
-            Assert.Contains(DeviceFixture.DevIp, devManager.ipLists);
-
-            var frames = new Frames();
-            var done = new ManualResetEventSlim();
-            devManager.AddMapByte(DeviceFixture.DevIp);
-            var fast = new FastTcpUtil(DeviceFixture.DevIp);
-            fast.onFastReceiveEvent += frames.Feed;
-            fast.onFastEndEvent += (n, e) => done.Set();
-            fast.init();
-            fast.startTcpConn();
-            for (int i = 0; i < 5; i++)
-                recConverter.convertMatrixDev(fx.Ui, DeviceFixture.DevIp, frames.Wait(3));
-            Assert.True(done.Wait(6000));
-            fx.Flush();
-        }
-
-        static Device Main() => devManager.listMainDev.FirstOrDefault(d => d.Ip == DeviceFixture.DevIp);
-
-        /// <summary>DeviceInfoPage.PrepareToConnDevice: the unit becomes the current device of Command and ReceiveConverter.</summary>
-        static Device Select(Device main)
-        {
-            devManager.curDevPos = devManager.listMainDev.IndexOf(main);
-            devManager.curDevice = main;
-            command.FreshDevice(main);
-            recConverter.FreshDevice(main);
-            return main;
-        }
-
-        /// <summary>The unit found (by a mode-0 scan unless already known) and selected.</summary>
-        internal static Device Selected(DeviceFixture fx)
-        {
-            if (Main() == null || devManager.devMap[DeviceFixture.DevIp].Count != 5) ScanTcp(fx);
-            return Select(Main());
-        }
-
-        /// <summary>Mode 0 connect (MainWindow case 190 + DelayTcpConn + onConnectStatusEvent).</summary>
-        internal static Device ConnectTcp(DeviceFixture fx)
-        {
-            Conn.mode = Conn.TCP;
-            Device main = Selected(fx);
-            var s = connect.getSocket();
-            if (connect.conn && s != null && ((IPEndPoint)s.RemoteEndPoint).Address.ToString() == main.Ip) return main;
-            connect.closeSocket();
-            var started = new ManualResetEventSlim();
-            Connect.onConnectStatus on = (ok, e) => { if (ok) connect.startTcpConn(devManager.devMap[devManager.curDevice.Ip]); started.Set(); };
-            connect.onConnectStatusEvent += on;
-            try
-            {
-                // DelayTcpConn also calls startTcpConn right after init; that start only does anything when it loses the
-                // race with the connect (its loops end while conn is false), so the test leaves it to onConnectStatusEvent.
-                connect.init(main.Ip);
-                main.MeterFlag = 1;
-                connect.NotifySendThread(command.CMD_STOP_METER(1), true, 1500);
-                Assert.True(started.Wait(3000));
-            }
-            finally { connect.onConnectStatusEvent -= on; }
-            Assert.True(connect.conn);
-            return main;
-        }
-
-        /// <summary>Sends a frame on the TCP link and waits for the reply with that function code.</summary>
-        static byte[] Ask(byte[] cmd, int code, Func<byte[], bool> ok = null)
-        {
-            var frames = new Frames();
-            connect.onReceiveEvent += frames.Feed;
-            try
-            {
-                connect.NotifySendThread(cmd);
-                DateTime end = DateTime.Now.AddSeconds(5);
-                while (true)
-                {
-                    byte[] f = frames.Wait(code, Math.Max(1, (int)(end - DateTime.Now).TotalMilliseconds));
-                    if (ok == null || ok(f)) return f;
-                }
-            }
-            finally { connect.onReceiveEvent -= frames.Feed; }
-        }
-
-        static Device Sub(int appId) => devManager.devMap[DeviceFixture.DevIp].First(d => d.AppId == appId);
-
-        /// <summary>Selecting a sub-device (DeviceConfigPage, RcPage): Command addresses it from then on.</summary>
-        static void Pick(Device sub)
-        {
-            devManager.curSubDevice = sub;
-            command.FreshDevice(sub);
-        }
-
-        static byte[] SubAsk(Device sub, byte[] cmd, int code, Func<byte[], bool> ok = null) => Ask(cmd, code, ok ?? (f => f[6] == sub.AppId));
-
-        /// <summary>MainWindow.initDante + OnReceiveDanteEvent/RecByte_Dante (framing, XOR check) -> DanteReceiveConverter.ConvertBytes.</summary>
-        internal static void DanteUp(DeviceFixture fx)
-        {
-            if (danteConn.conn) return;
-            danteConn.init(devManager.localIp);
-            danteConn.StartConnect(true);
-            danteConn.onReceiveEvent += (ip, d, e) =>
-            {
-                if (Conn.mode != Conn.DANTE) return;
-                lock (danteFrames)
-                {
-                    danteFrames.Feed(ip, d, e);
-                    while (danteFrames.Got.TryTake(out byte[] f))
-                    {
-                        if (f.Aggregate(0, (x, b) => x ^ b) != 0 && f[10] != 0xA9) { danteConn.Send_Check_Sum_Error(f[10]); continue; }
-                        DanteReceiveConverter.getInstance().ConvertBytes(fx.Ui, ip, f);
-                    }
-                }
-            };
-        }
-
-        internal static void ScanDante(DeviceFixture fx)
-        {
-            Conn.mode = Conn.DANTE;
-            DanteUp(fx);
-            Command.Is_Scaning = true;
-            danteConn.NotifySendMulThread(command.DANTE_ALL_INFO(devManager.logo), 8);
-            for (int i = 0; i < 50 && (Main() == null || devManager.devMap[DeviceFixture.DevIp].Count < 5); i++) { Thread.Sleep(100); fx.Flush(); }
-            Command.Is_Scaning = false;
-            Assert.NotNull(Main());
-        }
-
-        /// <summary>Mode 1 connect (MainWindow case 190): the unit's list feeds DanteConn's heartbeat.</summary>
-        internal static Device ConnectDante(DeviceFixture fx)
-        {
-            Conn.mode = Conn.DANTE;
-            DanteUp(fx);
-            if (Main() == null || devManager.devMap[DeviceFixture.DevIp].Count != 5) ScanDante(fx);
-            Device main = Select(Main());
-            danteConn.ResetDevList(devManager.devMap[main.Ip]);
-            return main;
         }
     }
 }

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Threading;
 using System.Windows.Threading;
 using CommLibrary;
@@ -33,6 +34,7 @@ namespace LanleVio.Tests
             ScannerUtil.broadcastIP = DevIp;
             UdpConn.mulcaticastIP = DevIp;
             DanteConn.mulcaticastIP = Group;
+            ThreadPool.SetMinThreads(64, 64); // each TCP/multicast session holds pool threads for its loops
             Dev = StandIn.Start(DevIp, Group);
             var ready = new ManualResetEventSlim();
             UiObject ui = null;
@@ -115,6 +117,170 @@ namespace LanleVio.Tests
             while (Got.TryTake(out var f, Math.Max(0, (int)(end - DateTime.Now).TotalMilliseconds)))
                 if (f[9] * 0x100 + f[10] == code) return f;
             throw new Xunit.Sdk.XunitException($"no frame 0x{code:X2}");
+        }
+    }
+
+    /// <summary>The steps MainWindow and the pages take to find, select and connect the unit; quick when already done.</summary>
+    internal static class Session
+    {
+        static readonly DeviceManager devManager = DeviceManager.getInstance();
+        static readonly Connect connect = Connect.getInstance();
+        static readonly DanteConn danteConn = DanteConn.getInstance();
+        static readonly Command command = Command.getInstance();
+        static readonly ReceiveConverter recConverter = ReceiveConverter.getInstance();
+        static readonly Frames danteFrames = new Frames();
+
+
+        internal static void ScanTcp(DeviceFixture fx)
+        {
+            Conn.mode = Conn.TCP;
+            devManager.ClearAll();
+            var scanner = ScannerUtil.getInstance();
+            var end = new ManualResetEventSlim();
+            ScannerUtil.onDeviceScan found = (ip, d, e) =>
+            {
+                if (d[5] == 0x0d && d[23] == 0x01 && d[24] == 0x20 && d[25] == 0x11)
+                    devManager.AddMapUdpNetInfo(ip, new Device { Ip = ip, IpType = d[16] });
+                devManager.AddIpAddress(ip);
+            };
+            ScannerUtil.onEndScan ended = e => end.Set();
+            scanner.onUDPScanEvent += found;
+            scanner.onEndScanEvent += ended;
+            scanner.initSocket();
+            scanner.start();
+            Assert.True(end.Wait(5000));
+            scanner.onUDPScanEvent -= found;
+            scanner.onEndScanEvent -= ended;
+            Assert.Contains(DeviceFixture.DevIp, devManager.ipLists);
+
+            var frames = new Frames();
+            var done = new ManualResetEventSlim();
+            devManager.AddMapByte(DeviceFixture.DevIp);
+            var fast = new FastTcpUtil(DeviceFixture.DevIp);
+            fast.onFastReceiveEvent += frames.Feed;
+            fast.onFastEndEvent += (n, e) => done.Set();
+            fast.init();
+            fast.startTcpConn();
+            for (int i = 0; i < 5; i++)
+                recConverter.convertMatrixDev(fx.Ui, DeviceFixture.DevIp, frames.Wait(3));
+            Assert.True(done.Wait(6000));
+            fx.Flush();
+        }
+
+        internal static Device Main() => devManager.listMainDev.FirstOrDefault(d => d.Ip == DeviceFixture.DevIp);
+
+        /// <summary>DeviceInfoPage.PrepareToConnDevice: the unit becomes the current device of Command and ReceiveConverter.</summary>
+        internal static Device Select(Device main)
+        {
+            devManager.curDevPos = devManager.listMainDev.IndexOf(main);
+            devManager.curDevice = main;
+            command.FreshDevice(main);
+            recConverter.FreshDevice(main);
+            return main;
+        }
+
+        /// <summary>The unit found (by a mode-0 scan unless already known) and selected.</summary>
+        internal static Device Selected(DeviceFixture fx)
+        {
+            if (Main() == null || devManager.devMap[DeviceFixture.DevIp].Count != 5 || Main().HDevId != fx.Dev.H) ScanTcp(fx);
+            return Select(Main());
+        }
+
+        /// <summary>Mode 0 connect (MainWindow case 190 + DelayTcpConn + onConnectStatusEvent).</summary>
+        internal static Device ConnectTcp(DeviceFixture fx)
+        {
+            Conn.mode = Conn.TCP;
+            Device main = Selected(fx);
+            var s = connect.getSocket();
+            if (connect.conn && s != null && ((IPEndPoint)s.RemoteEndPoint).Address.ToString() == main.Ip) return main;
+            connect.closeSocket();
+            var started = new ManualResetEventSlim();
+            Connect.onConnectStatus on = (ok, e) => { if (ok) connect.startTcpConn(devManager.devMap[devManager.curDevice.Ip]); started.Set(); };
+            connect.onConnectStatusEvent += on;
+            try
+            {
+                // DelayTcpConn also calls startTcpConn right after init; that start only does anything when it loses the
+                // race with the connect (its loops end while conn is false), so the test leaves it to onConnectStatusEvent.
+                connect.init(main.Ip);
+                main.MeterFlag = 1;
+                connect.NotifySendThread(command.CMD_STOP_METER(1), true, 1500);
+                Assert.True(started.Wait(3000));
+            }
+            finally { connect.onConnectStatusEvent -= on; }
+            Assert.True(connect.conn);
+            return main;
+        }
+
+        /// <summary>Sends a frame on the TCP link and waits for the reply with that function code.</summary>
+        internal static byte[] Ask(byte[] cmd, int code, Func<byte[], bool> ok = null)
+        {
+            var frames = new Frames();
+            connect.onReceiveEvent += frames.Feed;
+            try
+            {
+                connect.NotifySendThread(cmd);
+                DateTime end = DateTime.Now.AddSeconds(5);
+                while (true)
+                {
+                    byte[] f = frames.Wait(code, Math.Max(1, (int)(end - DateTime.Now).TotalMilliseconds));
+                    if (ok == null || ok(f)) return f;
+                }
+            }
+            finally { connect.onReceiveEvent -= frames.Feed; }
+        }
+
+        internal static Device Sub(int appId) => devManager.devMap[DeviceFixture.DevIp].First(d => d.AppId == appId);
+
+        /// <summary>Selecting a sub-device (DeviceConfigPage, RcPage): Command addresses it from then on.</summary>
+        internal static void Pick(Device sub)
+        {
+            devManager.curSubDevice = sub;
+            command.FreshDevice(sub);
+        }
+
+        internal static byte[] SubAsk(Device sub, byte[] cmd, int code, Func<byte[], bool> ok = null) => Ask(cmd, code, ok ?? (f => f[6] == sub.AppId));
+
+        /// <summary>MainWindow.initDante + OnReceiveDanteEvent/RecByte_Dante (framing, XOR check) -> DanteReceiveConverter.ConvertBytes.</summary>
+        internal static void DanteUp(DeviceFixture fx)
+        {
+            if (danteConn.conn) return;
+            danteConn.init(devManager.localIp);
+            danteConn.StartConnect(true);
+            danteConn.onReceiveEvent += (ip, d, e) =>
+            {
+                if (Conn.mode != Conn.DANTE) return;
+                lock (danteFrames)
+                {
+                    danteFrames.Feed(ip, d, e);
+                    while (danteFrames.Got.TryTake(out byte[] f))
+                    {
+                        if (f.Aggregate(0, (x, b) => x ^ b) != 0 && f[10] != 0xA9) { danteConn.Send_Check_Sum_Error(f[10]); continue; }
+                        DanteReceiveConverter.getInstance().ConvertBytes(fx.Ui, ip, f);
+                    }
+                }
+            };
+        }
+
+        internal static void ScanDante(DeviceFixture fx)
+        {
+            Conn.mode = Conn.DANTE;
+            DanteUp(fx);
+            Command.Is_Scaning = true;
+            danteConn.NotifySendMulThread(command.DANTE_ALL_INFO(devManager.logo), 8);
+            for (int i = 0; i < 50 && (Main() == null || devManager.devMap[DeviceFixture.DevIp].Count < 5); i++) { Thread.Sleep(100); fx.Flush(); }
+            Command.Is_Scaning = false;
+            Assert.NotNull(Main());
+        }
+
+        /// <summary>Mode 1 connect (MainWindow case 190): the unit's list feeds DanteConn's heartbeat.</summary>
+        internal static Device ConnectDante(DeviceFixture fx)
+        {
+            Conn.mode = Conn.DANTE;
+            DanteUp(fx);
+            if (Main() == null || devManager.devMap[DeviceFixture.DevIp].Count != 5) ScanDante(fx);
+            Device main = Select(Main());
+            danteConn.ResetDevList(devManager.devMap[main.Ip]);
+            return main;
         }
     }
 }

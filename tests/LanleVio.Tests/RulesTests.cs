@@ -62,7 +62,7 @@ namespace LanleVio.Tests
         [Fact]
         public void Resend_gives_up_with_592_unless_a_reply_clears_the_flag()
         {
-            Device main = DiscoveryTests.ConnectTcp(fx);
+            Device main = Session.ConnectTcp(fx);
             Connect connect = Connect.getInstance();
             var pages = new Pages(PageType.MAIN_WINDOW);
             connect.CheckResend(13, command.CMD_ACK(main), 300);
@@ -81,7 +81,7 @@ namespace LanleVio.Tests
         [Fact]
         public void Cut_scene_is_reassembled_and_a_missing_packet_is_asked_for_again()
         {
-            Device main = DiscoveryTests.Selected(fx);
+            Device main = Session.Selected(fx);
             Conn.mode = Conn.TCP; // keeps the live multicast link (if any) away from the converter
             byte[] scene;
             lock (fx.Dev) scene = (byte[])fx.Dev.Scene.Clone();

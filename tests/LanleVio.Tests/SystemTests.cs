@@ -44,58 +44,7 @@ namespace LanleVio.Tests
             Directory.Delete(dir, true);
         }
 
-        // Scan + quick session (as DiscoveryTests), select the unit (DeviceInfoPage.PrepareToConnDevice) and open
-        // the TCP session (MainWindow.DelayTcpConn / onConnectStatusEvent); quick when already done.
-        Device Connected()
-        {
-            string ip = DeviceFixture.DevIp;
-            Conn.mode = Conn.TCP;
-            if (!devManager.listMainDev.Any(d => d.Ip == ip))
-            {
-                devManager.ClearAll();
-                var scanner = ScannerUtil.getInstance();
-                var end = new ManualResetEventSlim();
-                ScannerUtil.onDeviceScan found = (from, d, e) =>
-                {
-                    if (d[5] == 0x0d && d[23] == 0x01 && d[24] == 0x20 && d[25] == 0x11)
-                        devManager.AddMapUdpNetInfo(from, new Device { Ip = from, IpType = d[16] });
-                    devManager.AddIpAddress(from);
-                };
-                ScannerUtil.onEndScan ended = e => end.Set();
-                scanner.onUDPScanEvent += found;
-                scanner.onEndScanEvent += ended;
-                scanner.initSocket();
-                scanner.start();
-                Assert.True(end.Wait(5000));
-                scanner.onUDPScanEvent -= found;
-                scanner.onEndScanEvent -= ended;
-                var quick = new Frames();
-                devManager.AddMapByte(ip);
-                var fast = new FastTcpUtil(ip);
-                fast.onFastReceiveEvent += quick.Feed;
-                fast.init();
-                fast.startTcpConn();
-                for (int i = 0; i < 5; i++)
-                    recConverter.convertMatrixDev(fx.Ui, ip, quick.Wait(3));
-                fx.Flush();
-            }
-            Device dev = devManager.listMainDev.First(d => d.Ip == ip);
-            devManager.curDevPos = devManager.listMainDev.IndexOf(dev);
-            devManager.curDevice = dev;
-            command.FreshDevice(dev);
-            recConverter.FreshDevice(dev);
-            if (!connect.conn)
-            {
-                var up = new ManualResetEventSlim();
-                Connect.onConnectStatus status = (s, e) => { if (s) up.Set(); };
-                connect.onConnectStatusEvent += status;
-                connect.init(ip);
-                Assert.True(up.Wait(5000), "no TCP session");
-                connect.onConnectStatusEvent -= status;
-                connect.startTcpConn(devManager.devMap[ip]);
-            }
-            return dev;
-        }
+        Device Connected() => Session.ConnectTcp(fx);
 
         byte[] Send(byte[] frame, int reply)
         {
@@ -380,7 +329,7 @@ namespace LanleVio.Tests
             Names(Send(command.CMD_DELETE_PRESET(device.preset.devPrePos), 0x61));
             Assert.Null(fx.Dev.Presets[5]);
             Assert.DoesNotContain("T3DEL", device.preset.devPreNames[5]);
-            Assert.DoesNotContain("T3DEL", device.preset.sendDevPreNames[5]);
+            Assert.Equal(Preset.EMP, device.preset.sendDevPreNames[5]); // the slot reads as empty again
         }
 
         /// <summary>J63/J64: Set Default marks a stored preset (CMD_DEF_POWER, reply 166 sets cusPrePos); Load Default loads that slot.</summary>
