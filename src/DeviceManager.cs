@@ -22,12 +22,12 @@ namespace LanleVio
         private static DeviceManager devManager;
 
         //app ids
-        public const int A8_ID = 6;
-        public const int RPM200_ID = 8;
-        public const int RVC1000_ID = 9;
-        public const int RVA_200_ID = 10;
-        public const int RIO_200_ID = 11;
-        public const int RVC100D_ID = 33;
+        public static readonly int A8_ID = StringUtil.A8_ID;
+        public static readonly int RPM200_ID = StringUtil.RPM200_ID;
+        public static readonly int RVC1000_ID = StringUtil.RVC1000_ID;
+        public static readonly int RVA_200_ID = StringUtil.RVA_200_ID;
+        public static readonly int RIO_200_ID = StringUtil.RIO_200_ID;
+        public static readonly int RVC100D_ID = StringUtil.RVC100D_ID;
         public const int SUPPROT_COUNT = 6;
 
         //images under Resources/DevImgs
@@ -38,12 +38,12 @@ namespace LanleVio
         public const string RVC100D_IMG = "RVC100D.png";
         public const string RIO200_IMG = "RIO200.png";
 
-        //brands, the same values as StringUtil and the logo byte of the detect frames
-        public const int MELDARIA = 1;
-        public const int BRIDEFEN = 2;
-        public const int FOX = 3;
-        public const int TORDEDEX = 4;
-        public const int OEM = 5;
+        //brands, the logo byte of the detect frames
+        public static readonly int MELDARIA = StringUtil.MELDARIA;
+        public static readonly int BRIDEFEN = StringUtil.BRIDEFEN;
+        public static readonly int FOX = StringUtil.FOX;
+        public static readonly int TORDEDEX = StringUtil.TORDEDEX;
+        public static readonly int OEM = StringUtil.OEM;
 
         //the fader or control being dragged
         public const int EMPTY = 0;
@@ -55,11 +55,11 @@ namespace LanleVio
         public const int GPI_GAIN = 6;
 
         //menu headers: matrix, RPM-200, RVA-200, RVC-1000, RVC-100D, RIO-200
-        public string[] MELDARIA_MENU = { "M-8080D", "M-800RM", "M-802RC", "M-800RC", "M-800RCT", "M-822IO" };
-        public string[] HI_MUSIC_MENU = { "DZ-MATRIX", "DZ-MICDESK", "DZ-CTL2OUT", "DZ-CTL", "DZ-PAD", "DZ-BOX22" };
-        public string[] FOX_MENU = { "MPX-4088", "MPX-400MIC", "MPX-430VS", "MPX-420V", "MPX-460P", "MPX-410ES" };
-        public string[] TORDEDEX_MENU = { "TMX-808A", "TMX-200RPM", "TMX-200RVA", "TMX-1000RVC", "TMX-100D", "TMX-200RIO" };
-        public string[] OEM_MENU = { "MATRIX A8", "RPM-200", "RVA-200", "RVC-1000", "RVC-100D", "RIO-200" };
+        public string[] MELDARIA_MENU = { StringUtil.MELDARIA_A8, StringUtil.MELDARIA_RPM200, StringUtil.MELDARIA_RVA200, StringUtil.MELDARIA_RVC1000, StringUtil.MELDARIA_RC100D, StringUtil.MELDARIA_RIO };
+        public string[] HI_MUSIC_MENU = { StringUtil.BRIDEFEN_A8, StringUtil.BRIDEFEN_RPM200, StringUtil.BRIDEFEN_RVA200, StringUtil.BRIDEFEN_RVC1000, StringUtil.BRIDEFEN_RC100D, StringUtil.BRIDEFEN_RIO };
+        public string[] FOX_MENU = { StringUtil.FOX_A8, StringUtil.FOX_RPM200, StringUtil.FOX_RVA200, StringUtil.FOX_RVC1000, StringUtil.FOX_RC100D, StringUtil.FOX_RIO };
+        public string[] TORDEDEX_MENU = { StringUtil.TORDEDEX_A8, StringUtil.TORDEDEX_RPM200, StringUtil.TORDEDEX_RVA200, StringUtil.TORDEDEX_RVC1000, StringUtil.TORDEDEX_RC100D, StringUtil.TORDEDEX_RIO };
+        public string[] OEM_MENU = { StringUtil.OEM_A8, StringUtil.OEM_RPM200, StringUtil.OEM_RVA200, StringUtil.OEM_RVC1000, StringUtil.OEM_RC100D, StringUtil.OEM_RIO };
         public string[] STR_DCA = { "GROUP 01", "GROUP 02", "GROUP 03", "GROUP 04", "GROUP 05", "GROUP 06", "GROUP 07", "GROUP 08" };
 
         public int logo = StringUtil.logo;
