@@ -84,7 +84,10 @@ namespace LanleVio.Util
         public const int LINEAR_LIME = 8;
         public const int PURE_GRAY = 9;
         public const int ORANGE = 10;
-        public const int LEDRED = 11, LEDGREEN = 12, LIGHT_GREEN = 13, TEXT_GRAY = 14;
+        public const int LEDRED = 11;
+        public const int LEDGREEN = 12;
+        public const int LIGHT_GREEN = 13;
+        public const int TEXT_GRAY = 14;
 
         /// <summary>
         /// 获取刷的颜色

@@ -140,15 +140,39 @@ namespace LanleVio.Util
         public const int NINE = 9;
         public const int TEN = 10;
 
-        // Message ids/sub-codes of SystemPage and M800RMPage (each equals the code its sender uses for that meaning), the Dante resend slot the lock reply clears (8), RM800 frame codes.
-        public const int CMD_WM_COPYDATA = CommonUtil.MAIN_TRANS, M_CMD_RECV = CommonUtil.MAIN_TRANS, M_SEND_DANTE_FAIL_CONN_CHANGE = CommonUtil.SUB_LOCK;
-        public const int WM_LOADING = CommonUtil.COMM_LOAD, F_COMM_LOADING = CommonUtil.COMM_LOAD, WM_HANDLE_NAME = F_DEV_NAME, WM_DISABLE_BUTTON = CommonUtil.COMM_RESET_DEF;
-        public const int ACK_PROOF = F_GPI, REC_ACK_WIFI_AP = F_SYS_RELAY, REC_GPI_SETVALUE = F_CURRENT_SCEN, REC_ACK_RTP_INIT = CommonUtil.COMM_DEMO_RESET, REC_WM_INIT_GPI = F_All_Info;
-        public const int REC_WM_DEFAULT_POWER = F_DEF_SET_POWER, REC_ACK_RESTORE_DEFAULT = F_RESTORE_DEF_SET, REC_ACK_RESET_FACTORY = F_RESET_FACTORY, ACK_SW_LOCK_STATUS = 8;
-        public const int F_RM800_RECALL = F_RM800_BASIC, F_RM800_NEW_PASS = F_RPM_NEW_PASS, F_UPDATE_SINGLE_NAME = CommonUtil.COMM_CHANGE_NAME, F_SUB_UNLOCK = CommonUtil.COMM_SUB_UNLOCK;
-        public const int F_NEW_PASSWORD = CommonUtil.COMM_SUB_NEW_PASS, F_DEVICE_CONN_FRESH = CommonUtil.COMM_DETECT_ACK, F_RECALL = CommonUtil.COMM_SUB_RECALL, F_RECALL_ALL_COMM = CommonUtil.COMM_CUT_SUC;
-        public const int F_RESET = CommonUtil.COMM_RESET_DEF, F_RM800_USER_SAVE_DANTE_SEND = F_SAVE_PRESET, F_UPDATE_DEV_POLL = CommonUtil.RESTORE_METER, F_RM800_ZONE = F_RM800_ZONE_1;
-        public const int F_RM800_USER_SAVE_BASIC = F_RM800_BASIC, F_RM800_USER_SAVE_ZONE = F_RM800_ZONE_1, F_RM800_USER_SAVE_ZONE_2 = F_RM800_ZONE_2;
+        // Message ids and sub-codes of SystemPage and M800RMPage: each equals the code its sender uses
+        // for that meaning. ACK_SW_LOCK_STATUS is the Dante resend slot the lock reply clears.
+        public const int CMD_WM_COPYDATA = CommonUtil.MAIN_TRANS;
+        public const int M_CMD_RECV = CommonUtil.MAIN_TRANS;
+        public const int M_SEND_DANTE_FAIL_CONN_CHANGE = CommonUtil.SUB_LOCK;
+        public const int WM_LOADING = CommonUtil.COMM_LOAD;
+        public const int F_COMM_LOADING = CommonUtil.COMM_LOAD;
+        public const int WM_HANDLE_NAME = F_DEV_NAME;
+        public const int WM_DISABLE_BUTTON = CommonUtil.COMM_RESET_DEF;
+        public const int ACK_PROOF = F_GPI;
+        public const int REC_ACK_WIFI_AP = F_SYS_RELAY;
+        public const int REC_GPI_SETVALUE = F_CURRENT_SCEN;
+        public const int REC_ACK_RTP_INIT = CommonUtil.COMM_DEMO_RESET;
+        public const int REC_WM_INIT_GPI = F_All_Info;
+        public const int REC_WM_DEFAULT_POWER = F_DEF_SET_POWER;
+        public const int REC_ACK_RESTORE_DEFAULT = F_RESTORE_DEF_SET;
+        public const int REC_ACK_RESET_FACTORY = F_RESET_FACTORY;
+        public const int ACK_SW_LOCK_STATUS = 8;
+        public const int F_RM800_RECALL = F_RM800_BASIC;
+        public const int F_RM800_NEW_PASS = F_RPM_NEW_PASS;
+        public const int F_UPDATE_SINGLE_NAME = CommonUtil.COMM_CHANGE_NAME;
+        public const int F_SUB_UNLOCK = CommonUtil.COMM_SUB_UNLOCK;
+        public const int F_NEW_PASSWORD = CommonUtil.COMM_SUB_NEW_PASS;
+        public const int F_DEVICE_CONN_FRESH = CommonUtil.COMM_DETECT_ACK;
+        public const int F_RECALL = CommonUtil.COMM_SUB_RECALL;
+        public const int F_RECALL_ALL_COMM = CommonUtil.COMM_CUT_SUC;
+        public const int F_RESET = CommonUtil.COMM_RESET_DEF;
+        public const int F_RM800_USER_SAVE_DANTE_SEND = F_SAVE_PRESET;
+        public const int F_UPDATE_DEV_POLL = CommonUtil.RESTORE_METER;
+        public const int F_RM800_ZONE = F_RM800_ZONE_1;
+        public const int F_RM800_USER_SAVE_BASIC = F_RM800_BASIC;
+        public const int F_RM800_USER_SAVE_ZONE = F_RM800_ZONE_1;
+        public const int F_RM800_USER_SAVE_ZONE_2 = F_RM800_ZONE_2;
 
         public bean.ChannelManager chManager;
 
