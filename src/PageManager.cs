@@ -2,7 +2,7 @@
  * Registry of the windows (0 = FirstWindow, 1 = MainWindow) and of the pages. changePage builds a
  * page the first time its index is asked for and hands out the same instance afterwards. Indexes:
  * 0-2 are the main window tabs, 3-10 the tabs of the matrix configuration (5 is the full-height
- * one), 15-20 the gain strip and the sub-device pages. 4 and 9 have no page in this program.
+ * one), 15-20 the gain strip and the sub-device pages.
  */
 using System.Collections.Generic;
 using System.Windows;
@@ -57,10 +57,12 @@ namespace LanleVio
                 case 1: page = new DanteRoutPage(); break;
                 case 2: page = new DeviceConfigPage(); break;
                 case PAGE_3: page = new DspPage(); break;
+                case 4: page = new DuckerPage(); break;
                 case 5: page = new SystemPage(); break;
                 case 6: page = new FbcPage(); break;
                 case 7: page = new AutoMixerPage(); break;
                 case 8: page = new DcaGroupPage(); break;
+                case 9: page = new MatrixPage(); break;
                 case 10: page = new SaveLoadCopyPage(); break;
                 case PAGE_15: page = new GainPage(); break;
                 case PAGE_16: page = new M800RMPage(); break;

@@ -546,6 +546,21 @@ namespace DeviceStandIn
                         else f[34 + j] = (byte)(v >> j & 1);
                     Scene[st] = (byte)(v >> 16); Scene[st + 1] = (byte)(v >> 8); Scene[st + 2] = (byte)v;
                     break;
+                case 0xBC: // clear: [11] = 0 the 12 x 12 block, else all 20 x 20
+                    for (int row = 0, n = a == 0 ? 12 : 20; row < n && w; row++)
+                        for (int j = 0; j < n; j++)
+                        {
+                            Scene[MATRIX + 22 * row + j] = 160;
+                            Scene[STATUS + 3 * row + 2 - j / 8] &= (byte)~(1 << j % 8);
+                        }
+                    break;
+                case 0x4B: // ducker slot [11]: threshold, depth, active time (base 100 in the scene), bypass
+                    o = DUCKER + 80 + 5 * a;
+                    X(12, o, 2); X(16, o + 4);
+                    if (w) { Scene[o + 2] = (byte)(f[15] / 100); Scene[o + 3] = (byte)(f[15] % 100); }
+                    else f[15] = (byte)(Scene[o + 2] * 100 + Scene[o + 3]);
+                    break;
+                case 0x4C: X(12, DUCKER + 10 * a, 10); break;
                 case 0xB8: o = DCA + 42 * a; X(12, o, 24); X(36, o + 26, 16); break;
                 case 0xB9: case 0xBA: X(12, DCA + 42 * a + 24 + fn - 0xB9); break;
                 case 0x86:

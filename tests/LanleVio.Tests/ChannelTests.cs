@@ -345,6 +345,72 @@ namespace LanleVio.Tests
             Assert.Equal(on, mx.Gain[i][row]);
         }
 
+        // MatrixPage.SendMatrix: one output's row with its FBC gain (column 21) for rows 0-11.
+        byte[] SendMatrix(int row, int[] gains, int[] status) => Send(command.CMD_MATRIX(row, gains, status, row < 12 ? gains[21] : 0), 0x4E);
+
+        /// <summary>MatrixPage: a cross point (network source on a local output) and then its gain; both come back on a recall.</summary>
+        [Fact]
+        public void Matrix_cross_point_and_gain_survive_a_recall()
+        {
+            int r = 2, c = 14, v = Other(device.matrix.Gain[r][c], 100, 170);
+            // Cell_Click, then onGainSliderValueChanged on the selected point
+            int[] status = (int[])device.matrix.Status[r].Clone();
+            int on = status[c] = status[c] == 0 ? 1 : 0;
+            rec.convertMatrixData(SendMatrix(r, (int[])device.matrix.Gain[r].Clone(), status));
+            Assert.Equal(on, device.matrix.Status[r][c]);
+            int[] gains = (int[])device.matrix.Gain[r].Clone();
+            gains[c] = v;
+            rec.convertMatrixData(SendMatrix(r, gains, (int[])device.matrix.Status[r].Clone()));
+            Assert.Equal(v, device.matrix.Gain[r][c]);
+            device.matrix.Reset();
+            Recall();
+            Assert.Equal(on, device.matrix.Status[r][c]);
+            Assert.Equal(v, device.matrix.Gain[r][c]);
+        }
+
+        /// <summary>MatrixPage CLEAR 12x12 (0xBC, [11] = 0): the local block goes off at 0 dB; network rows and columns keep their points, also after a recall.</summary>
+        [Fact]
+        public void Matrix_clear_0_keeps_the_network_points()
+        {
+            foreach (var (r, c) in new[] { (1, 1), (1, 14), (14, 3) })
+            {
+                int[] status = (int[])device.matrix.Status[r].Clone(), gains = (int[])device.matrix.Gain[r].Clone();
+                status[c] = 1;
+                gains[c] = 100;
+                rec.convertMatrixData(SendMatrix(r, gains, status));
+            }
+            rec.convertClearMatrix(Send(command.CMD_CLEAR_MATRIX(0), 0xBC));
+            for (int pass = 0; pass < 2; pass++, Recall())
+            {
+                Assert.Equal(0, device.matrix.Status[1][1]);
+                Assert.Equal(160, device.matrix.Gain[1][1]);
+                Assert.Equal(1, device.matrix.Status[1][14]);
+                Assert.Equal(1, device.matrix.Status[14][3]);
+                Assert.Equal(100, device.matrix.Gain[14][3]);
+            }
+        }
+
+        /// <summary>DuckerPage: a slot's settings (0x4B; active time past 100 steps) and its priority row (0x4C, nibble pairs, linked input pair) come back on a recall.</summary>
+        [Fact]
+        public void Ducker_slot_and_priority_survive_a_recall()
+        {
+            int slot = 3, act = Other(device.ducker.actValues[slot], 150, 120), src = 4, level = Other(device.ducker.arrLevel[slot][src], 11, 6);
+            Link(src);
+            // onDuckSpinChange (iTg 2) -> SendDucker
+            int[] data = { 70, 30, act, 1 };
+            rec.convertDuckerData(Send(command.CMD_Ducker(slot, data), 0x4B));
+            Assert.Equal(act, device.ducker.actValues[slot]);
+            // onPrioritySpinChange on source 5, linked to source 6
+            int[] levels = (int[])device.ducker.arrLevel[slot].Clone();
+            levels[src] = levels[device.GetLinkPos(src)] = level;
+            Assert.Equal(slot, rec.convertDuckerPriorityData(Send(command.CMD_Duck_Priority(slot, levels), 0x4C)));
+            device.ducker.Reset();
+            Recall();
+            Ducker d = device.ducker;
+            Assert.Equal(data, new[] { d.thresValues[slot], d.depthValues[slot], d.actValues[slot], d.bypassValues[slot] });
+            Assert.Equal(levels, d.arrLevel[slot]);
+        }
+
         /// <summary>J37: the FBC gain slider (0x6E: bypass, gain, mode, release); only the reply (convertFbcSetData) sets the model gain.</summary>
         [Fact]
         public void Fbc_gain()
