@@ -16,7 +16,7 @@ using Xunit;
 namespace LanleVio.Tests
 {
     /// <summary>
-    /// Channel, DSP, FBC, automix and DCA jobs (J20-J44) in mode 0: each test does the page handler's
+    /// Channel, DSP, FBC, matrix, ducker, automix and DCA jobs (J20-J44) in mode 0: each test does the page handler's
     /// steps on the selected main unit, the frame goes over the TCP session to the stand-in, and the
     /// reply goes to the ReceiveConverter method MainWindow.ConvertData calls for its ack code.
     /// </summary>
