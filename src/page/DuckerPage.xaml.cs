@@ -17,9 +17,7 @@ namespace LanleVio.page
     public partial class DuckerPage : Page
     {
         public const int MAX_SOURCE = 20;
-        private Connect connect;
         private Command command;
-        private DanteConn danteConn;
         private Device device;
         private DeviceManager devManager;
         private MessageReceiver m_MsgRecver;
@@ -45,9 +43,7 @@ namespace LanleVio.page
         public void initData()
         {
             devManager = DeviceManager.getInstance();
-            connect = Connect.getInstance();
             command = Command.getInstance();
-            danteConn = DanteConn.getInstance();
             m_MsgRecver = new MessageReceiver("DuckerPage");
             device = devManager.GetMainDev(devManager.curDevPos);
         }
@@ -195,13 +191,13 @@ namespace LanleVio.page
         {
             Ducker ducker = device.ducker;
             int slot = selSlot;
-            Send(command.CMD_Ducker(slot, data), () =>
+            MatrixPage.Send(command.CMD_Ducker(slot, data), () =>
             {
                 ducker.thresValues[slot] = data[0];
                 ducker.depthValues[slot] = data[1];
                 ducker.actValues[slot] = data[2];
                 ducker.bypassValues[slot] = data[3];
-            });
+            }, UpdateAllData);
         }
 
         /// <summary>
@@ -216,34 +212,7 @@ namespace LanleVio.page
                 levels[device.GetLinkPos(itg)] = value;
             }
             int[] row = device.ducker.arrLevel[selSlot];
-            Send(command.CMD_Duck_Priority(selSlot, levels), () => levels.CopyTo(row, 0));
-        }
-
-        /// <summary>
-        /// Connected, the model changes only through the reply; in demo mode the change goes straight into the model.
-        /// </summary>
-        private void Send(byte[] cmd, Action demo)
-        {
-            if (Conn.mode == 0)
-            {
-                if (connect.conn)
-                {
-                    connect.NotifySendThread(cmd);
-                }
-                else
-                {
-                    UpdateAllData();
-                }
-            }
-            else if (Conn.mode == 1)
-            {
-                danteConn.NotifySendMulThread(cmd, 3);
-            }
-            else
-            {
-                demo();
-                UpdateAllData();
-            }
+            MatrixPage.Send(command.CMD_Duck_Priority(selSlot, levels), () => levels.CopyTo(row, 0), UpdateAllData);
         }
 
         private void Ducker_Load(object sender, RoutedEventArgs e)

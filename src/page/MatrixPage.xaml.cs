@@ -18,9 +18,7 @@ namespace LanleVio.page
     public partial class MatrixPage : Page
     {
         public const int MAX = 20;
-        private Connect connect;
         private Command command;
-        private DanteConn danteConn;
         private Device device;
         private DeviceManager devManager;
         private MessageReceiver m_MsgRecver;
@@ -47,9 +45,7 @@ namespace LanleVio.page
         public void initData()
         {
             devManager = DeviceManager.getInstance();
-            connect = Connect.getInstance();
             command = Command.getInstance();
-            danteConn = DanteConn.getInstance();
             m_MsgRecver = new MessageReceiver("MatrixPage");
             device = devManager.GetMainDev(devManager.curDevPos);
         }
@@ -184,7 +180,7 @@ namespace LanleVio.page
             {
                 matrix.Gain[row] = gains;
                 matrix.Status[row] = status;
-            });
+            }, UpdateAllData);
         }
 
         /// <summary>
@@ -205,14 +201,17 @@ namespace LanleVio.page
                         matrix.Gain[i][j] = 160;
                     }
                 }
-            });
+            }, UpdateAllData);
         }
 
         /// <summary>
-        /// Connected, the model changes only through the reply; in demo mode the change goes straight into the model.
+        /// Sends a set command of this page or of DuckerPage. Connected, the model changes only
+        /// through the reply; mode 0 without a link only repaints; in demo mode the change goes
+        /// straight into the model and is repainted.
         /// </summary>
-        private void Send(byte[] cmd, Action demo)
+        public static void Send(byte[] cmd, Action demo, Action repaint)
         {
+            Connect connect = Connect.getInstance();
             if (Conn.mode == 0)
             {
                 if (connect.conn)
@@ -221,17 +220,17 @@ namespace LanleVio.page
                 }
                 else
                 {
-                    UpdateAllData();
+                    repaint();
                 }
             }
             else if (Conn.mode == 1)
             {
-                danteConn.NotifySendMulThread(cmd, 3);
+                DanteConn.getInstance().NotifySendMulThread(cmd, 3);
             }
             else
             {
                 demo();
-                UpdateAllData();
+                repaint();
             }
         }
 
