@@ -195,8 +195,10 @@ namespace LanleVio.Tests
             if (connect.conn && s != null && ((IPEndPoint)s.RemoteEndPoint).Address.ToString() == main.Ip) return main;
             connect.closeSocket();
             var started = new ManualResetEventSlim();
+            var frames = new Frames();
             Connect.onConnectStatus on = (ok, e) => { if (ok) connect.startTcpConn(devManager.devMap[devManager.curDevice.Ip]); started.Set(); };
             connect.onConnectStatusEvent += on;
+            connect.onReceiveEvent += frames.Feed;
             try
             {
                 // DelayTcpConn also calls startTcpConn right after init; that start only does anything when it loses the
@@ -205,8 +207,11 @@ namespace LanleVio.Tests
                 main.MeterFlag = 1;
                 connect.NotifySendThread(command.CMD_STOP_METER(1), true, 1500);
                 Assert.True(started.Wait(3000));
+                // The delayed frame stays in the send thread's one slot until it goes out; a frame notified before then
+                // would take its place and be sent twice. The unit's answer (0xA9) shows it went out.
+                frames.Wait(0xA9, 10000);
             }
-            finally { connect.onConnectStatusEvent -= on; }
+            finally { connect.onConnectStatusEvent -= on; connect.onReceiveEvent -= frames.Feed; }
             Assert.True(connect.conn);
             return main;
         }
