@@ -123,7 +123,7 @@ namespace LanleVio.page
             for (int i = 0; i < MAX; i++)
             {
                 colLabels[i].Content = i < 12 ? devManager.strChNames[i] : "NET-IN" + (i - 11).ToString("00");
-                rowLabels[i].Content = i < 12 ? devManager.strChNames[i + 12] : "NET-OUT" + (i - 11).ToString("00");
+                rowLabels[i].Content = i < 12 ? devManager.strChNames[i + 12] : Tables.STR_DANTE_OUT[i - 12];
             }
         }
 
