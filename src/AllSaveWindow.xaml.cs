@@ -581,7 +581,7 @@ namespace LanleVio
         //初始化数据
         public void initData()
         {
-            lockEvent = type == SAVE ? null : new AutoResetEvent(false);
+            lockEvent = new AutoResetEvent(false);
             saveListDevs = new List<Device>();
             saveDlg = new  SaveFileDialog();
             chManager = ChannelManager.getInstance();
@@ -704,6 +704,7 @@ namespace LanleVio
             devManager.isSaveAll = false;
             devManager.isLoadALL = false;  
             danteConn.ClearAll();
+            FreshLockEvent();
             if (type == LOAD)
                 CommonUtil.sendMsgWithoutData("DeviceConfigPage", (int)DMsg.WM_IS_OTHER_WINDOW, (int)FileWph.LOAD_ALL_FINISH, 0);
             this.Close();
@@ -794,7 +795,10 @@ namespace LanleVio
         {
             if (Conn.mode == Conn.ETH)
             {
-                devManager.preSelDev = devManager.listMainDev[devManager.curDevPos];
+                if (devManager.curDevPos >= 0)
+                {
+                    devManager.preSelDev = devManager.listMainDev[devManager.curDevPos];
+                }
                 Task loadTask = new Task(() => {
 
                     CommonUtil.sendMsgWithoutData("AllSaveWindow", (int)DMsg.WM_IS_OTHER_WINDOW, (int)SaveAllPre.FRESH_HINT, (int)SUC);
@@ -847,9 +851,12 @@ namespace LanleVio
                 loadTask.Start();
                 Task.WhenAll(loadTask)
                .ContinueWith(t => {
-                   devManager.curDevice = devManager.preSelDev;
-                   command.FreshDevice(devManager.preSelDev);
-                   recConverter.FreshDevice(devManager.curDevice);
+                   if (devManager.curDevPos >= 0)
+                   {
+                       devManager.curDevice = devManager.preSelDev;
+                       command.FreshDevice(devManager.preSelDev);
+                       recConverter.FreshDevice(devManager.curDevice);
+                   }
                    CommonUtil.sendMsgWithoutData("AllSaveWindow", (int)DMsg.WM_IS_OTHER_WINDOW, (int)SaveAllPre.FRESH_HINT, (int)NO_NEED);
                });
 
@@ -870,6 +877,8 @@ namespace LanleVio
                     for (int i = 0; i < devices.Count; i++)
                     {
                         Device device = devices[i];
+                        if (!devManager.isLoadALL)
+                            return;
                         devManager.strChNames = device.strChNames;
                         CommonUtil.sendMsgWithoutData("MainWindow", (int)DMsg.WM_IS_OTHER_WINDOW, (int)DanteMeter.STOP_METER_S, (int)LockStatus.LOCK);
                         Thread.Sleep(1000);
