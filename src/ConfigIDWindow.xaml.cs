@@ -56,6 +56,7 @@ namespace LanleVio
                 {
                     Device device = devManager.listMainDev[devManager.curDevPos];
                     device.ConfigId = Convert.ToInt32(Convert.ToString(device.HDevId, 16));
+                    listDevice.Clear();
                     listDevice.Add(device);
 
                     this.dataGrid.ItemsSource = listDevice;
