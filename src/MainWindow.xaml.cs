@@ -1004,6 +1004,7 @@ namespace LanleVio
                             if(getLastCode != sendVerifyCode && checkBytes[10]!=0xa9) //10 address after fill data 0x15
                             {
                                 danteConn.Send_Check_Sum_Error(checkBytes[10]);
+                                m_recCmd.Clear();
                                 return;
                             }
 
@@ -2397,6 +2398,11 @@ namespace LanleVio
                             {
                                 ConvertFastData(ip, mapData);
                             }
+                            mapData.Clear();
+                        }
+                        else if (mapData.Count() > pack_createChack)
+                        {
+                            //more than the general datas
                             mapData.Clear();
                         }
                     }
