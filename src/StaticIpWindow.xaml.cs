@@ -352,18 +352,20 @@ namespace LanleVio
         /// <signature>public int CheckData()</signature>
         public int CheckData()
         {
-            // The loop runs over tbList.Count() - 4 boxes, i.e. indices 0–7, so it checks the IP
-            // and mask boxes and returns the first failure in box order.
-            for (int i = 0; i < tbList.Count() - 4; i++)
+            // The loop runs over all tbList.Count() boxes, i.e. indices 0–11, so it checks the IP,
+            // mask and gateway boxes and returns the first failure in box order.
+            for (int i = 0; i < tbList.Count(); i++)
             {
                 int type = 0;
                 // Type 0 is the IP, 1 the mask and 2 the gateway.
                 if (i < 4) type = 0; else if (i >= 4 && i < 8) type = 1; else type = 2;
                 string text = tbList[i].Text;
                 int value = 0;
-                // An empty box returns EMPTY straight away, before any number is read.
+                // An empty IP or mask box returns EMPTY straight away, before any number is read;
+                // an empty gateway box is skipped, as CopyParam turns it into 0.
                 if (string.IsNullOrEmpty(text))
                 {
+                    if (type == 2) continue;
                     return EMPTY;
                 }
                 // PreiewTextInput_Event allows digits only and MaxLength is 3, so the text is a
@@ -371,9 +373,9 @@ namespace LanleVio
                 value = Convert.ToInt32(text);
                 if (type == 0 || type == 2)
                 {
-                    // The first IP octet must be 1–223 and not 127: e.g. 0 or 224 gives
-                    // NOT_IN_RANGE, and 127 gives NOT_IN_127.
-                    if (i == 0 || i == 8)
+                    // The first IP octet, and a non-zero first gateway octet, must be 1–223 and
+                    // not 127: e.g. 0 or 224 gives NOT_IN_RANGE, and 127 gives NOT_IN_127.
+                    if (i == 0 || (i == 8 && value != 0))
                     {
                         if (value <= 0 || value > 223) return NOT_IN_RANGE;
                         if (value == 127) return NOT_IN_127;
