@@ -51,7 +51,7 @@ namespace LanleVio
         /// Title texts chosen by type; FreshTitleShow uses the DCA strings for any type other than
         /// DEV, CH or ZONE.
         /// </summary>
-        public string STR_DEV = "Rename Device", STR_CH = "Rename Channel", STR_ZONE = "Rename Device", STR_DCA = "Rename Group";
+        public string STR_DEV = "Rename Device", STR_CH = "Rename Channel", STR_ZONE = "Rename Zone", STR_DCA = "Rename Group";
         public string STR_CUR_DEV = "Current Name: ", STR_CUR_CH = "Current Name: ", STR_CUR_ZONE = "Current Name: ", STR_CUR_DCA = "Current Name: ";
         /// <summary>
         /// Leaves type at its default of 0, so this window opens as a device rename.
@@ -198,6 +198,11 @@ namespace LanleVio
             if (flag == CORRECT)
             {
                 string winName = "";
+                if (device == null)
+                {
+                    this.Close();
+                    return;
+                }
                 if (device.AppId == DeviceManager.RIO_200_ID)
                 {
                     winName = "IO822Page";
@@ -258,7 +263,7 @@ namespace LanleVio
 
                     CommonUtil.sendMsgWithoutData(winName, 500, 581, type);
                 }
-                // The window closes only after a name has been accepted and sent.
+                // The window closes once a name has been accepted.
                 this.Close();
             }
             else
