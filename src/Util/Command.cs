@@ -1242,6 +1242,7 @@ namespace LanleVio.Util
 
             ConsoleUtil.Log("send Saver Data==" + align);
             ConsoleUtil.Log("send lock data==============="+device.tempLockFlag);
+            CheckSum(ref cmds);
 
             return cmds;
         }
