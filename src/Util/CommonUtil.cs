@@ -272,7 +272,9 @@ namespace LanleVio.Util
             GCHandle h = GCHandle.Alloc(o, GCHandleType.WeakTrackResurrection);
             //获取对象的内存地址, 并把控制柄返回。
             IntPtr addr = GCHandle.ToIntPtr(h);
-            return "0x" + addr.ToString("X");
+            string res = "0x" + addr.ToString("X");
+            h.Free();
+            return res;
         }
         /// <summary>
         /// 发送消息给子线程
