@@ -136,9 +136,9 @@ namespace LanleVio.Util
             Task.WhenAll(new Task[] { taskA }).ContinueWith((t) =>
             {
 
-                ReceiveTcp();
-                SendTcp();
-                SendACK();
+                Task.Factory.StartNew(() => ReceiveTcp());
+                Task.Factory.StartNew(() => SendTcp());
+                Task.Factory.StartNew(() => SendACK());
             });
         }
         /// <summary>
@@ -169,6 +169,11 @@ namespace LanleVio.Util
                         {
                             onReceiveEvent(IP, tem, new EventArgs());
                         }
+                    }
+                    else
+                    {
+                        conn = false;
+                        CommonUtil.sendMsgWithoutData("MainWindow", CommonUtil.MAIN_TRANS, CommonUtil.CONN_BREAK, 0);
                     }
                 }
             }
@@ -251,7 +256,7 @@ namespace LanleVio.Util
         {
             Task.Factory.StartNew(() =>
             {
-                curResend = 0;
+                int curResend = 0;
                 //这个时间等硬件告诉我们
                 delayResendTime = time;
                 resendBuffer[cmdType] = true;
@@ -341,7 +346,10 @@ namespace LanleVio.Util
             {
                 if (tcpSocket != null)
                 {
-                    tcpSocket.Shutdown(SocketShutdown.Both);
+                    if (tcpSocket.Connected)
+                    {
+                        tcpSocket.Shutdown(SocketShutdown.Both);
+                    }
                     tcpSocket.Close();
                     tcpSocket.Dispose();
                     tcpSocket = null;
@@ -374,16 +382,31 @@ namespace LanleVio.Util
         {
             try
             {
+                if (tcpSocket != null)
+                {
+                    tcpSocket.Close();
+                }
                 tcpSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 tcpSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                 tcpSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, true);
                 IAsyncResult asyncResult = tcpSocket.BeginConnect(strIpAddress, intPort, null, null);
                 bool isConn = asyncResult.AsyncWaitHandle.WaitOne(nTimeoutMsec, true);
                 ConsoleUtil.Log("try ping flag======"+isConn.ToString());
-                return tcpSocket.Connected;
+                if (!tcpSocket.Connected)
+                {
+                    tcpSocket.Close();
+                    tcpSocket = null;
+                    return false;
+                }
+                return true;
             }
             catch
             {
+                if (tcpSocket != null)
+                {
+                    tcpSocket.Close();
+                    tcpSocket = null;
+                }
                 return false;
             }
         }
