@@ -84,6 +84,7 @@ namespace LanleVio.Util
             catch (Exception e)
             {
                 ConsoleUtil.Log("------" + e.ToString());
+                conn = false;
             }
         }
 
@@ -105,8 +106,9 @@ namespace LanleVio.Util
             {
                 while (conn)
                 {
-                    Byte[] receiveBytes = client.Receive(ref groupEP);
-                    String IP = groupEP.Address.ToString();
+                    IPEndPoint remoteEP = null;
+                    Byte[] receiveBytes = client.Receive(ref remoteEP);
+                    String IP = remoteEP.Address.ToString();
                     if (IP != pcAddress)
                     {
 
@@ -120,7 +122,8 @@ namespace LanleVio.Util
             catch (Exception e)
             {
                 ConsoleUtil.Log("進入接收異常");
-                e.ToString();
+                ConsoleUtil.Log(e.ToString());
+                conn = false;
             }
         }
         /// <summary>
