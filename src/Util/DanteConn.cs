@@ -108,7 +108,8 @@ namespace LanleVio.Util
                 {
                     while (++curResend < maxResend)
                     {
-                        for (int i = 0; i < delayResendTime; i++)
+                        var waitWatch = System.Diagnostics.Stopwatch.StartNew();
+                        while (waitWatch.ElapsedMilliseconds < delayResendTime)
                         {
                             Thread.Sleep(1);
                             if (resendBuffer[cmdType] == false)
@@ -125,7 +126,8 @@ namespace LanleVio.Util
                             return;
                         }
                     }
-                    for (int i = 0; i < delayResendTime+1000; i++)
+                    var graceWatch = System.Diagnostics.Stopwatch.StartNew();
+                    while (graceWatch.ElapsedMilliseconds < delayResendTime+1000)
                     {
                         Thread.Sleep(1);
                         if (!getResendFlag(cmdType))
