@@ -186,14 +186,15 @@ namespace LanleVio.Util
                 while (true)
                 {
                     byte[] recData = new byte[1024];
-                    int recLen = udpSock_IP210.ReceiveFrom(recData, ref remotePoint_IP210);
-                    byte[] recData1 = new byte[recLen + 1];
+                    EndPoint recPoint = new IPEndPoint(IPAddress.Any, 0);
+                    int recLen = udpSock_IP210.ReceiveFrom(recData, ref recPoint);
+                    byte[] recData1 = new byte[recLen];
                     Array.Copy(recData, recData1, recLen);
                     printAryByte("IP210 data receive ", recData1);
 
                     if (onUDPScanEvent != null)
                     {
-                        IPEndPoint reIp210 = remotePoint_IP210 as IPEndPoint;
+                        IPEndPoint reIp210 = recPoint as IPEndPoint;
                         IPAddress currentIp = reIp210.Address;
                         onUDPScanEvent.Invoke(currentIp.ToString(), recData1, new EventArgs());
                     }
@@ -216,7 +217,7 @@ namespace LanleVio.Util
                     byte[] recData = new byte[1024];
                     ConsoleUtil.Log("========recIP120===");
                     int recLen = udpSock_HAF11.ReceiveFrom(recData, ref remotePoint_HAF11);
-                    byte[] recData1 = new byte[recLen + 1];
+                    byte[] recData1 = new byte[recLen];
                     Array.Copy(recData, recData1, recLen);
                     printAryByte("haf11 data receive ", recData1);
 
