@@ -46,6 +46,7 @@ namespace LanleVio.util
         private AutoResetEvent lockEvent;
         public byte[] dymCMD;
         private int count = 0;
+        private readonly object sendLock = new object();
 
         public event onReceive onReceiveEvent;
         private CancellationTokenSource tokenSource;
@@ -127,14 +128,14 @@ namespace LanleVio.util
         {
             try
             {
-                while (conn)
+                if (conn)
                 {
                     UdpClient client = (UdpClient)ar.AsyncState;
                     IPEndPoint ep = (IPEndPoint)client.Client.LocalEndPoint;
                     //這個receiveBytes是硬件發過來的數據
                     byte[] receiveBytes = client.EndReceive(ar, ref ep); //接收broadcast来的所有数据
                     string ip = ep.Address.ToString();
-                    if (ip == pcAddress)
+                    if (ip != pcAddress)
                     {
                         if (onReceiveEvent != null)
                         {
@@ -163,7 +164,7 @@ namespace LanleVio.util
         {
             try
             {
-                client = (UdpClient)ar.AsyncState;
+                UdpClient client = (UdpClient)ar.AsyncState;
                 IPEndPoint ep = (IPEndPoint)client.Client.LocalEndPoint;
                 //這個receiveBytes是硬件發過來的數據
                 byte[] receiveBytes = client.EndReceive(ar, ref ep); //接收broadcast来的所有数据
@@ -201,17 +202,24 @@ namespace LanleVio.util
                 {
                     //A:阻塞主线程，等待UI线程发出一个Set 唤起信号，接下来得执行发送线程
                     lockEvent.WaitOne();
+                    byte[] cmd;
+                    int n;
+                    lock (sendLock)
+                    {
+                        cmd = dymCMD;
+                        n = count;
+                    }
 
-                    for (int i = 0; i < count; i++)
+                    for (int i = 0; i < n; i++)
                     {
                         // The pause comes before every send, so count 3 sends three copies at
                         // about 80, 160 and 240 ms after the wake-up, and count 0 sends nothing.
                         Thread.Sleep(80);
                         //上面的睡眠意味着要睡眠80ms，发一次，发送次搜取决于外层传的参数
-                        printAryByte("發送的命令===", dymCMD);
+                        printAryByte("發送的命令===", cmd);
                         if (client != null)
                         {
-                            client.Send(dymCMD, dymCMD.Length, groupEP);
+                            client.Send(cmd, cmd.Length, groupEP);
                         }
                     }
                     //B: 在可以发送时阻塞自身，等待UI线程发出Set 唤起事件，继续A循环
@@ -233,8 +241,11 @@ namespace LanleVio.util
         public void NotifySendMulThread(byte[] cmd, int count)
         {
             // Both fields are written before Set so the woken sender reads this command and count.
-            this.count = count;
-            dymCMD = cmd;
+            lock (sendLock)
+            {
+                this.count = count;
+                dymCMD = cmd;
+            }
             //应该是发送了一个信号，在阻塞自身后收到信号跳出阻塞
             lockEvent.Set();
         }
@@ -243,15 +254,18 @@ namespace LanleVio.util
         /// </summary>
         public void NotifySendThread(byte[] cmd)
         {
-            count = 1;
-            dymCMD = cmd;
+            lock (sendLock)
+            {
+                count = 1;
+                dymCMD = cmd;
+            }
             lockEvent.Set();
         }
 
 
 
         /// <summary>
-        /// The send loop only sees the cleared conn after its next wake-up; client becomes null, so
+        /// The send loop is woken so that it sees the cleared conn and ends; client becomes null, so
         /// a fresh init is needed before sending again.
         /// </summary>
         public void closeSocket()
@@ -265,6 +279,7 @@ namespace LanleVio.util
                     client.Client.Dispose();
                     client = null;
                     conn = false;
+                    lockEvent.Set();
                     ConsoleUtil.Log("正常關閉StaticUdpSocket");
                 }
             }
