@@ -51,6 +51,7 @@ namespace LanleVio.bean
             delayTime = otherCh.delayTime;
             DC48VFlag = otherCh.DC48VFlag;
             sensitivityindex = otherCh.sensitivityindex;
+            eqAll_bypas = otherCh.eqAll_bypas;
             gateExpData.copyLimitData(otherCh.gateExpData);
             dynLimitData.copyLimitData(otherCh.dynLimitData);
             for (int i = 0; i < m_eqEdit.Length; i++)
