@@ -1649,23 +1649,23 @@ namespace LanleVio.bean
         /// <returns></returns>
         public int GetDifferKey(int appId, int ipNum, int devId, int cmdType)
         {
-            int differKey = appId + ipNum + devId + cmdType;
+            int differKey = ((ipNum + 1) * 512 + devId) * 16;
             if (appId == DeviceManager.A8_ID && cmdType == 96)
-                return differKey + 2000;
+                return differKey + 3;
             else if (appId == DeviceManager.RVC100D_ID && cmdType == 96)
-                return differKey + 3500;
+                return differKey + 4;
             else if (appId == DeviceManager.A8_ID && cmdType == 6)
-                return differKey + 5000;
+                return differKey + 5;
             else if (appId == DeviceManager.RPM200_ID && cmdType == 150)
-                return differKey + 7000;
+                return differKey + 6;
             else if (appId == DeviceManager.RPM200_ID && cmdType == 151)
-                return differKey + 8000;
+                return differKey + 7;
             else if (appId == DeviceManager.RPM200_ID && cmdType == 152)
-                return differKey + 9000;
+                return differKey + 8;
             else if (appId == DeviceManager.A8_ID && cmdType == 102)
-                return differKey + 10000;
+                return differKey + 9;
             else if (appId == DeviceManager.A8_ID && cmdType == 97)
-                return differKey + 12000;
+                return differKey + 10;
             else
             {
                 return 0;
