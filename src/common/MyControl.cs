@@ -83,9 +83,9 @@ namespace LanleVio.common
             // adapter binding and the redraw run.
             if (!fftControl.isSupportMutiLine)
             {
-                // A ByPass value of 0 draws the band's real curve. Any nonzero value pushes
-                // paramOfFlatEQ, so the band appears flat.
-                if (device.m_ChanelEdit[chindex].m_eqEdit[eindex].ByPass == 0)
+                // A ByPass value of 0 draws the band's real curve unless the whole EQ is bypassed.
+                // Otherwise paramOfFlatEQ is pushed, so the band appears flat.
+                if (device.m_ChanelEdit[chindex].m_eqEdit[eindex].ByPass == 0 && device.m_ChanelEdit[chindex].eqAll_bypas == 0)
                     chanlDataGenerator.setEQParam(device.paramOfEQ(eindex, chindex), eindex, fftControl);
                 else
                     chanlDataGenerator.setEQParam(device.paramOfFlatEQ(eindex, chindex), eindex, fftControl);
@@ -162,10 +162,10 @@ namespace LanleVio.common
             }
             else
             {
-                // When eqAll_bypas is nonzero, all ten bands get paramOfEQ and the per-band ByPass
+                // When eqAll_bypas is nonzero, all ten bands get paramOfFlatEQ and the per-band ByPass
                 // flags are not read.
                 for (int i = 0; i < 10; i++)
-                    chanlDataGenerator.setEQParam(device.paramOfEQ(i, chnum), i, fftControl);
+                    chanlDataGenerator.setEQParam(device.paramOfFlatEQ(i, chnum), i, fftControl);
 
             }
             }
