@@ -216,9 +216,9 @@ namespace LanleVio.page
             Button btn = sender as Button;
             int index = Convert.ToInt16(btn.Tag);
             int currentValue = device.autoMix.autoMix[index];
-            int[] setVals = new int[12];
+            int[] setVals = new int[MAX];
             currentValue = currentValue == 0 ? 1 : 0;
-            for (int i = 0; i < 12; ++i)
+            for (int i = 0; i < MAX; ++i)
             {
                 if (i == index)
                 {
@@ -241,10 +241,8 @@ namespace LanleVio.page
                     connect.NotifySendThread(command.CMD_AutoMixer(setVals));
                     return;
                 }
-                BrushUtil.FreshBtnColor(btn, currentValue, 6);
-                return;
             }
-            if (Conn.mode == 1)
+            else if (Conn.mode == 1)
             {
                 danteConn.NotifySendMulThread(command.CMD_AutoMixer(setVals));
                 return;
