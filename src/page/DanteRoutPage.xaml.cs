@@ -180,6 +180,7 @@ namespace LanleVio.page
             ConsoleUtil.Log("pos========" + pos);
             if (pos >= 0)
             {
+                inDevPos = pos;
                 inDev = devManager.listMainDev[pos];
                 UpdateRoutDevice(inDev);
             }
@@ -251,7 +252,10 @@ namespace LanleVio.page
                     {
                         case 6:
                             {
-                                UpdateRoutDevice(inDev);
+                                if (inDev != null)
+                                {
+                                    UpdateRoutDevice(inDev);
+                                }
                                 FreshAllSelectData(inDev);
                                 break;
                             }
@@ -438,8 +442,9 @@ namespace LanleVio.page
                                             if (inDev.RoutTBOutSel[inRoutPos] != -1)
                                             {
                                                 CommonUtil.sendMsgWithoutData("MainWindow", 500, 100, 1);
-                                                int[][] data = GetRoutDatas(inDevPos, outDevPos);
-                                                PrepareSendRout(inRoutPos, outDevPos, data);
+                                                int sendOutDevPos = inDev.RoutTBDevSel[inRoutPos] - 1;
+                                                int[][] data = GetRoutDatas(inDevPos, sendOutDevPos);
+                                                PrepareSendRout(inRoutPos, sendOutDevPos, data);
                                                 Thread.Sleep(5000);
                                                 CommonUtil.sendMsgWithoutData("MainWindow", 500, 100, 0);
                                             }
@@ -455,6 +460,11 @@ namespace LanleVio.page
                                     catch (Exception e)
                                     {
                                         ConsoleUtil.Log(e.StackTrace.ToString());
+                                        CommonUtil.sendMsgWithoutData("MainWindow", 500, 100, 0);
+                                        CommonUtil.Echo(this, () =>
+                                        {
+                                            MessageBox.Show("Failed to send the routing data");
+                                        });
                                     }
                                 } 
                         );
