@@ -132,6 +132,10 @@ namespace LanleVio.page
             int posX = Convert.ToInt16(strArray[1]);
             int posY = Convert.ToInt16(strArray[2]);
 
+            int devCount = this.devManager.listMainDev.Count();
+            if (inDevPos < 0 || outDevPos < 0 || inDevPos >= devCount || outDevPos >= devCount)
+                return;
+
             //刷新选中效果
             ChangeBtnFlag(posX, posY);//刷新数据
 
@@ -304,7 +308,7 @@ namespace LanleVio.page
                     Device dev1 = devManager.listMainDev[i];
                     Device dev2 = devManager.listMainDev[j];
 
-                    if (dev1.DeviceId == dev2.DeviceId)
+                    if (dev1.DeviceId == dev2.DeviceId || dev1.danteRoutDic.ContainsKey(dev2.DeviceId))
                         continue;
                     int[][] routArray = new int[8][];
 
