@@ -143,12 +143,12 @@ namespace LanleVio.page
                     danteConn.NotifySendMulThread(devManager.tempSendData, 5);
                     danteConn.sleepTime = 100;
                     // 700 ms later the slider is redrawn from the model on the UI thread. By then
-                    // clickType has already been set to EMPTY below, so the redraw happens only if
-                    // clickType is set to DCA_GAIN again in that time.
+                    // clickType has already been set to EMPTY below, so the redraw happens unless
+                    // clickType is set again by a new action in that time.
                     Task.Factory.StartNew(()=> {
                         Thread.Sleep(700);
                         CommonUtil.Echo(this,()=> {
-                            if (devManager.clickType == DeviceManager.DCA_GAIN)
+                            if (devManager.clickType == DeviceManager.EMPTY)
                             {
                                 int dcaPos = device.dcaGroup.dcaPos;
                                 ConsoleUtil.Log("start fresh Dca GAIN on action up.........."+ device.dcaGroup.dcaSlidePos);
@@ -188,6 +188,7 @@ namespace LanleVio.page
                 danteConn.NotifySendThread(cmdGain);
             }
             devManager.tempSendData = cmdGain;
+            devManager.clickType = DeviceManager.DCA_GAIN;
             UpdateSingleSlider(value);
         }
 
