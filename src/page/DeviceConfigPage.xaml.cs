@@ -540,11 +540,11 @@ namespace LanleVio.page
                         FreshAllSubItem();
                         break;
                     case (int)PageCmd.COMM_DEV_REFRESH_ID://设备id变更刷新list
-                        // Only a value of 1 reloads the list, and it uses the pending combo index
-                        // rather than curDevPos.
+                        // Only a value of 1 reloads the list, and it uses the connected system's
+                        // curDevPos rather than the pending combo index.
                         if (mystr.preWpl == 1)
                         {
-                            FreshChangeMainSubItem(tbMainDevPos);
+                            FreshChangeMainSubItem(devManager.curDevPos);
                             ConsoleUtil.Log("COMM_DEV_REFRESH DeviceConfigPage..tbMainDevpos==" + tbMainDevPos);
                             ShowMainOrSubPage(DeviceManager.A8_ID);
                         }
@@ -888,7 +888,8 @@ namespace LanleVio.page
             ConsoleUtil.Log("Select Ip=======]" + selDevice.Ip);
             Device oldDevice = devManager.curDevice;
             // The old device's channel position is carried over to the new one.
-            selDevice.chPos = oldDevice.chPos;
+            if (oldDevice != null)
+                selDevice.chPos = oldDevice.chPos;
 
             if (devManager.curDevice != null)
             {
