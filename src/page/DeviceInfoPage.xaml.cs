@@ -628,7 +628,7 @@ namespace LanleVio.page
             Device dev = new Device();
             dev.DeviceName = devName;
 
-            dev.AppId = datas[11] / 256 + datas[12] % 256;
+            dev.AppId = datas[11] * 256 + datas[12] % 256;
             dev.DeviceId = datas[13] * 100 + datas[14] % 256;
             dev.Ip = ip;
 
