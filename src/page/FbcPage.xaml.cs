@@ -533,17 +533,10 @@ namespace LanleVio.page
             }
             int sellect_tp = (tp == 0) ? FBC_INPUT : i;
 
-            if (Conn.mode == 0)
-            {
-                if (connect.conn)
-                {//发送各种输入输出矩阵的设置1200个点，包括FBC
-                    connect.NotifySendThread(command.CMD_MATRIX(sellect_tp, sendGains,
-                        sendStatues, basePos));
-                }
-                else
-                {
-                    UpdateBtnSelect(pos);
-                }
+            if (Conn.mode == 0 && connect.conn)
+            {//发送各种输入输出矩阵的设置1200个点，包括FBC
+                connect.NotifySendThread(command.CMD_MATRIX(sellect_tp, sendGains,
+                    sendStatues, basePos));
             }
             else if (Conn.mode == 1)
             {
@@ -640,7 +633,7 @@ namespace LanleVio.page
             tb_all_fliter.IsEnabled = flag == 0 ? true : false;
             tb_dyn_fliter.Opacity = flag == 0 ? 1 : 0.3;
             tb_all_fliter.Opacity = flag == 0 ? 1 : 0.3;
-            sp_fbc_gain.Opacity = flag == 0 ? 0.3 : 1;
+            sp_fbc_gain.Opacity = flag == 0 ? 1 : 0.3;
             cs_fbc_marker.Opacity = flag == 0 ? 0.3 : 1;
         }
 
