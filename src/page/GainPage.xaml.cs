@@ -176,13 +176,14 @@ namespace LanleVio.page
                     danteConn.NotifySendMulThread(devManager.tempSendData, 5);
                     danteConn.sleepTime = 100;
                     
+                    var upClickType = devManager.clickType;
                     Task.Factory.StartNew(()=> {
                         Thread.Sleep(700);
                         CommonUtil.Echo(this, () => {
-                            if (devManager.clickType == DeviceManager.CH_GAIN)
+                            if (upClickType == DeviceManager.CH_GAIN)
                             {
                                 UpdateAllSliderGain();
-                            }else if(devManager.clickType == DeviceManager.DCA_GAIN)
+                            }else if(upClickType == DeviceManager.DCA_GAIN)
                             {
                                 ConsoleUtil.Log("start fresh Dca GAIN on action up.........."+device.dcaGroup.dcaSlidePos);
                                 FreshOneDcaGain(device.dcaGroup.dcaSlidePos);
@@ -1656,11 +1657,21 @@ namespace LanleVio.page
                         }
                         else if (IsGpiEmg())
                         {
+                            if (i >= 12 && GetGpiEmgFlag()[i - 12] == 1)
+                            {
+                                btn.Content = "P";
+                                btn.IsEnabled = false;
+                                btn.Opacity = 0.8;
+                                BrushUtil.FreshBtnColor(btn, 1, 1);
+                            }
+                            else
+                            {
                             btn.Content = "Mute";
                             btn.IsEnabled = true;
                             btn.Opacity = 1;
                             int chMute = device.m_ChanelEdit[i].chMute;
                             BrushUtil.FreshBtnColor(btn, chMute, 1);
+                            }
                         }
 
                     }
@@ -1800,7 +1811,7 @@ namespace LanleVio.page
                             btn.Content = "Mute";
                             btn.IsEnabled = true;
                             btn.Opacity = 1;
-                            int chMute = device.m_ChanelEdit[i].chMute;
+                            int chMute = device.m_ChanelEdit[chPos].chMute;
                             BrushUtil.FreshBtnColor(btn, chMute, 1);
                         }
                         else
@@ -1818,7 +1829,7 @@ namespace LanleVio.page
                                 btn.Content = "Mute";
                                 btn.IsEnabled = true;
                                 btn.Opacity = 1;
-                                int chMute = device.m_ChanelEdit[i].chMute;
+                                int chMute = device.m_ChanelEdit[chPos].chMute;
                                 BrushUtil.FreshBtnColor(btn, chMute, 1);
                             }
                         }
@@ -1856,7 +1867,7 @@ namespace LanleVio.page
                                     btn.Content = "Mute";
                                     btn.IsEnabled = true;
                                     btn.Opacity = 1;
-                                    int chMute = device.m_ChanelEdit[i].chMute;
+                                    int chMute = device.m_ChanelEdit[chPos].chMute;
                                     BrushUtil.FreshBtnColor(btn, chMute, 1);
                                 }
                             }
