@@ -70,6 +70,7 @@ namespace LanleVio.page
 
         public bool firstFlag = false;
         public bool exitFlag = false;
+        private int detectGen = 0;
 
         static M800RMPage()
         {
@@ -1453,10 +1454,16 @@ namespace LanleVio.page
             else if (Conn.mode == Conn.CONN_USB)
             {
 
+                int gen = Interlocked.Increment(ref detectGen);
                 Task.Factory.StartNew(() =>
                 {
                     while (true)
                     {
+                        if (gen != Volatile.Read(ref detectGen))
+                        {
+                            return;
+                        }
+
                         if (devManager.detectLockFlag)
                         {
 
@@ -1464,7 +1471,7 @@ namespace LanleVio.page
                             danteConn.NotifySendThread(command.CMD_SUB_LOCK(1, device.lockFlag));
                         }
 
-                        if (exitFlag)
+                        if (exitFlag || gen != Volatile.Read(ref detectGen))
                         {
                             return;
                         }
