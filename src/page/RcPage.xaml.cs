@@ -40,6 +40,7 @@ namespace LanleVio.page
         public bool firstFlag;
         public bool exitFlag;
         public int modeSel;
+        private volatile int detectGen;
 
         public string MELDARIA_RVA200 = "M-802RC";
         public string BRIDEFEN_RVA200 = "DZ-CTL2OUT";
@@ -286,13 +287,14 @@ namespace LanleVio.page
 
         public void DetectLockStatus() {
             if (Conn.mode == 1) {
+                int gen = ++detectGen;
                 Task.Factory.StartNew(() => {
                     while (true) {
                         if (devManager.detectLockFlag) {
                             ConsoleUtil.Log("send detect --------==Rc");
                             danteConn.NotifySendThread(command.CMD_SUB_LOCK(1, device.lockFlag));
                         }
-                        if (exitFlag) {
+                        if (exitFlag || gen != detectGen) {
                             return;
                         }
                         System.Threading.Thread.Sleep(2000);
