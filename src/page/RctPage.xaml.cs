@@ -62,6 +62,7 @@ namespace LanleVio.page
 
         public Boolean firstFlag;
         public Boolean exitFlag;
+        private volatile int detectGen;
 
         public int modeSel = 0;
 
@@ -105,6 +106,10 @@ namespace LanleVio.page
             {
                 FreshConnLed(device.Online);
                 command.FreshDevice(device);
+            }
+            else
+            {
+                return;
             }
             if (Conn.mode == 0)
             {
@@ -454,6 +459,7 @@ namespace LanleVio.page
         {
             if (Conn.mode == 1)
             {
+                int gen = ++detectGen;
                 System.Threading.Tasks.Task.Factory.StartNew(() =>
                 {
                     while (true)
@@ -463,7 +469,7 @@ namespace LanleVio.page
                             ConsoleUtil.Log("send detect --------==Rct");
                             danteConn.NotifySendThread(command.CMD_SUB_LOCK(1, device.lockFlag));
                         }
-                        if (exitFlag)
+                        if (exitFlag || gen != detectGen)
                         {
                             return;
                         }
