@@ -404,11 +404,14 @@ namespace LanleVio.page {
                 if (connect.conn) {
                     connect.NotifySendThread(command.CMD_GPI(dataIndex, data));
                 } else {
+                    device.Gpi[dataIndex].outGains[pos] = value;
                     freshOptSliderGain(tag, value);
                 }
             }else if (Conn.mode == Conn.CONN_TYPE_DANTE) {
                 danteConn.sleepTime = 150;
                 danteConn.NotifySendThread(command.CMD_GPI(dataIndex, data));
+            } else {
+                device.Gpi[dataIndex].outGains[pos] = value;
             }
             freshOptSliderGain(tag, value);
         }
