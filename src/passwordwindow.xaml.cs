@@ -374,7 +374,7 @@ namespace LanleVio
 
                 }
                 //length must be >=4
-                if (this.curPwd.Password.Length < 4 || confirmPwd.Password.Length < 4)
+                if (newPwd.Password.Length < 4 || confirmPwd.Password.Length < 4)
                 {
 
                     return ERROR_LENGTH;
