@@ -93,8 +93,8 @@ namespace LanleVio
             {
 
                 // The check ran on trimmed text, so a name of only spaces gives EMPTY. The
-                // untrimmed text is what gets stored, so " A1 " is saved with its spaces.
-                preset.tempName = tbName.Text;
+                // trimmed text is what gets stored, so " A1 " is saved as "A1".
+                preset.tempName = tbName.Text.Trim();
                 // The message carries no name, so tempName must already be set when it is posted.
                 CommonUtil.sendMsgWithoutData("SaveLoadCopyPage", 500, (int)AppConst.APP_SAVE_FINISH ,0);
                 Close();
