@@ -569,7 +569,8 @@ namespace LanleVio.bean
                         CommonUtil.sendMsgWithoutData(PageType.MAIN_WINDOW, 500, MsgWhat.AS_REFRESH_INFO, 1);
                         Task.Factory.StartNew(() =>
                         {
-                            for (int i = 0; i < 60000; i++)
+                            var waitWatch = System.Diagnostics.Stopwatch.StartNew();
+                            while (waitWatch.ElapsedMilliseconds < 60000)
                             {
                                 Thread.Sleep(1);
                                 if (chManager.loadMsg == "")

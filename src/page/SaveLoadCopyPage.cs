@@ -1174,7 +1174,8 @@ namespace LanleVio.page
 
                             }
                             //轮询时间段
-                            for (int i = 0; i < time; i++)
+                            var waitWatch = System.Diagnostics.Stopwatch.StartNew();
+                            while (waitWatch.ElapsedMilliseconds < time)
                             {
                                 Thread.Sleep(1);
                                 if (device.impStatus[pos])
