@@ -1608,16 +1608,9 @@ namespace LanleVio.page
             int mode = device.m_ChanelEdit[device.chPos].link;
             mode = mode == 0 ? 1 : 0;
             ConsoleUtil.Log("chPos=====" + device.chPos + "=====link======" + mode);
-            if (Conn.mode == 0)
+            if (Conn.mode == 0 && connect.conn)
             {
-                if (connect.conn)
-                {
-                    connect.NotifySendThread(command.Cmd_Link(device.chPos, mode));
-                }
-                else
-                {
-                    BrushUtil.FreshBtnColor(btnLink, mode, 6);
-                }
+                connect.NotifySendThread(command.Cmd_Link(device.chPos, mode));
             }
             else if (Conn.mode == 1)
             {

@@ -2523,26 +2523,19 @@ namespace LanleVio.page
         /// <param name="e"></param>
         private void Single_Link_Click(object sender, RoutedEventArgs e)
         {
-            // Toggles the link flag of one channel. Over a link it only sends Cmd_Link; without a
-            // TCP connection it just recolours the button. In the local-only mode it writes the
-            // flag, updates the partner, redraws the link and mute buttons and, on linking, copies
-            // settings to the partner.
+            // Toggles the link flag of one channel. Over a link it only sends Cmd_Link. Without a
+            // link, in the local-only mode or without a TCP connection, it writes the flag, updates
+            // the partner, redraws the link and mute buttons and, on linking, copies settings to
+            // the partner.
             Button button = sender as Button;
             int Index = Convert.ToInt16(button.Tag);
             int link = device.m_ChanelEdit[Index].link;
             int flag = link == 0 ? 1 : 0;
             link = flag;
             ConsoleUtil.Log("pos==============="+Index);
-            if (Conn.mode == 0)
+            if (Conn.mode == 0 && connect.conn)
             {
-                if (connect.conn)
-                {
-                    connect.NotifySendThread(command.Cmd_Link(Index, link));
-                }
-                else
-                {
-                    BrushUtil.FreshBtnColor(singleLinkList[Index], link, 6);
-                }
+                connect.NotifySendThread(command.Cmd_Link(Index, link));
             }else if (Conn.mode == 1)
             {
                 danteConn.NotifySendMulThread(command.Cmd_Link(Index, link));
