@@ -599,6 +599,7 @@ namespace LanleVio.page
                                         catch (Exception e)
                                         {
                                             ConsoleUtil.Log("send error rout data==" + e.StackTrace.ToString());
+                                            CommonUtil.sendMsgWithoutData("MainWindow", 500, 100, 0);
                                         }
                                     }
       );
@@ -623,6 +624,7 @@ namespace LanleVio.page
                                     catch (Exception e)
                                     {
                                         ConsoleUtil.Log("send error rout data==" + e.StackTrace.ToString());
+                                        CommonUtil.sendMsgWithoutData("MainWindow", 500, 100, 0);
                                     }
                                 }
       );
