@@ -369,7 +369,7 @@ namespace LanleVio.page
                         });
                     }
                 }
-            } else {
+            } else if (device != null) {
                 ConsoleUtil.Log("send recall......maindev..........");
                 FreshAllDatas();
             }
