@@ -764,6 +764,7 @@ namespace LanleVio.page {
                             if (connect.conn) {
                                 connect.NotifySendThread(command.CMD_GPI(gPos, data));
                             } else {
+                                gpi.outGains[pos] = intVal;
                                 freshOptSliderGain(tag, intVal);
                             }
                         }else if (Conn.mode == Conn.CONN_TYPE_DANTE) {
