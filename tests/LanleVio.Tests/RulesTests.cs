@@ -17,7 +17,7 @@ namespace LanleVio.Tests
         readonly Command command = Command.getInstance();
         public RulesTests(DeviceFixture fx) { this.fx = fx; }
 
-        /// <summary>Frame layout (01 20 03, length, app/H/L, fn, payload, XOR, 0A F4, mark, 40) for a plain and a cut frame; a changed byte fails the XOR.</summary>
+        /// <summary>Frame layout (01 20 03, length, app/H/L, fn, payload, XOR, 0A F4, mark, 40) for a plain and a cut frame; a changed byte fails the XOR; the wall panel upload carries its XOR too.</summary>
         [Fact]
         public void Frames_carry_layout_and_an_xor_that_CheckSum_verifies()
         {
@@ -35,6 +35,7 @@ namespace LanleVio.Tests
             Assert.Equal(data.Skip(940), last.Skip(25).Take(60));
             Assert.Equal(new byte[] { 0x0A, 0xF4, 0x55, 0x40 }, last.Skip(496));
             Assert.True(Command.CheckSum(last.ToList()));
+            Assert.True(Command.CheckSum(command.CMD_LOAD_RCTPage(new Device { TempDevName = "RCT" }, 0).ToList())); // RctPage upload
         }
 
         /// <summary>IdentyMainDevID: two main units with the same ID block connecting; distinct IDs pass. (SortDev takes a WPF Window, which Mono cannot load.)</summary>
