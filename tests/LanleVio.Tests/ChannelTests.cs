@@ -16,7 +16,7 @@ using Xunit;
 namespace LanleVio.Tests
 {
     /// <summary>
-    /// Channel, DSP, FBC, matrix, ducker, automix and DCA jobs (J20-J44) in mode 0: each test does the page handler's
+    /// Channel, DSP, FBC, matrix, ducker, automix and DCA jobs in mode 0: each test does the page handler's
     /// steps on the selected main unit, the frame goes over the TCP session to the stand-in, and the
     /// reply goes to the ReceiveConverter method MainWindow.ConvertData calls for its ack code.
     /// </summary>
@@ -42,7 +42,7 @@ namespace LanleVio.Tests
 
         public void Dispose() => connect.onReceiveEvent -= frames.Feed;
 
-        // Connect as the program does (Session), then recall the scene (J17) so the model starts as the unit is.
+        // Connect as the program does (Session), then recall the scene so the model starts as the unit is.
         Device Connected()
         {
             Device dev = Session.ConnectTcp(fx);
@@ -67,7 +67,7 @@ namespace LanleVio.Tests
 
         void Link(int ch) => device.m_ChanelEdit[ch].link = device.m_ChanelEdit[device.GetLinkPos(ch)].link = 1;
 
-        /// <summary>J20: a fader step on a linked output sets both gains of the pair; reply 0x7C -> convertGainData.</summary>
+        /// <summary>A fader step on a linked output sets both gains of the pair; reply 0x7C -> convertGainData.</summary>
         [Fact]
         public void Gain_of_a_linked_output_pair()
         {
@@ -86,7 +86,7 @@ namespace LanleVio.Tests
             Assert.Equal(scene[StandIn.Ch(12) + 1], device.m_ChanelEdit[12].chGain);
         }
 
-        /// <summary>J21: the strip's Mute flips the input and its linked partner (high nibble of 0x65); reply -> convertMuteData.</summary>
+        /// <summary>The strip's Mute flips the input and its linked partner (high nibble of 0x65); reply -> convertMuteData.</summary>
         [Fact]
         public void Mute_of_a_linked_input_pair()
         {
@@ -105,7 +105,7 @@ namespace LanleVio.Tests
             Assert.Equal(flag, device.m_ChanelEdit[other].chMute);
         }
 
-        /// <summary>J23: Link on an output links the pair on the unit; reply 0xB5 -> convertLinkData links the partner and copies the channel to it.</summary>
+        /// <summary>Link on an output links the pair on the unit; reply 0xB5 -> convertLinkData links the partner and copies the channel to it.</summary>
         [Fact]
         public void Link_of_an_output_pair_copies_the_channel_to_its_partner()
         {
@@ -121,7 +121,7 @@ namespace LanleVio.Tests
             Assert.Equal(device.m_ChanelEdit[ch].chGain, device.m_ChanelEdit[other].chGain);
         }
 
-        /// <summary>J24: a frequency spinner on an output band (0x46, freq split base 100); reply -> convertEQData.</summary>
+        /// <summary>A frequency spinner on an output band (0x46, freq split base 100); reply -> convertEQData.</summary>
         [Fact]
         public void Eq_band_frequency_of_an_output()
         {
@@ -142,7 +142,7 @@ namespace LanleVio.Tests
             Assert.Equal(scene[o + 1], eq.GainIndex);
         }
 
-        /// <summary>Rule (J24): the pass bands travel as band codes 1/2 with filter type + 3, and read back as the same band and type.</summary>
+        /// <summary>Rule: the pass bands travel as band codes 1/2 with filter type + 3, and read back as the same band and type.</summary>
         [Fact]
         public void Eq_pass_band_code_and_type_round_trip()
         {
@@ -164,13 +164,13 @@ namespace LanleVio.Tests
             Assert.Equal(300, eq.FreqIndex);
         }
 
-        /// <summary>J26: Default flattens the EQ on the unit; its 0x52 ack with sub-command 0x53 makes DspPage (507) flatten the model.</summary>
+        /// <summary>Default flattens the EQ on the unit; its 0x52 ack with sub-command 0x53 makes DspPage (507) flatten the model.</summary>
         [Fact]
         public void Eq_flat_of_an_input()
         {
             int ch = 3, band = 2;
             device.chPos = ch;
-            scene[StandIn.Band(ch, band) + 1] = 50; // a boosted band, as J24 leaves it
+            scene[StandIn.Band(ch, band) + 1] = 50; // a boosted band, as an EQ gain change leaves it
             device.m_ChanelEdit[ch].m_eqEdit[band].GainIndex = 50;
             // DspPage.Flat_Click
             connect.NotifySendThread(command.EQ_FLAT(device.chPos));
@@ -185,7 +185,7 @@ namespace LanleVio.Tests
             Assert.Equal(1, device.m_ChanelEdit[ch].m_eqEdit[6].ByPass);
         }
 
-        /// <summary>J27: the gate threshold spinner on a linked input (0x43); reply -> convertGateData copies it to the partner.</summary>
+        /// <summary>The gate threshold spinner on a linked input (0x43); reply -> convertGateData copies it to the partner.</summary>
         [Fact]
         public void Gate_threshold_of_a_linked_input()
         {
@@ -203,7 +203,7 @@ namespace LanleVio.Tests
             Assert.Equal(g.limit_attack, device.m_ChanelEdit[other].gateExpData.limit_attack);
         }
 
-        /// <summary>J28: the compressor gain slider sends a copy with the new gain (0x48); only the reply (convertCompData) sets the model.</summary>
+        /// <summary>The compressor gain slider sends a copy with the new gain (0x48); only the reply (convertCompData) sets the model.</summary>
         [Fact]
         public void Compressor_gain_of_an_output()
         {
@@ -223,7 +223,7 @@ namespace LanleVio.Tests
             Assert.Equal(scene[StandIn.Ch(ch) + StandIn.G(ch) + 68], lim.limit_attack);
         }
 
-        /// <summary>J29: the delay spinner (0x49, time as two bytes); reply -> convertDelayData.</summary>
+        /// <summary>The delay spinner (0x49, time as two bytes); reply -> convertDelayData.</summary>
         [Fact]
         public void Delay_time_of_an_input()
         {
@@ -241,7 +241,7 @@ namespace LanleVio.Tests
             Assert.Equal(scene[o + 2], c.delayPower);
         }
 
-        /// <summary>J30: polarity on a linked output (0x7E): the page sets the partner first, the frame carries both; reply -> convertInvertData.</summary>
+        /// <summary>Polarity on a linked output (0x7E): the page sets the partner first, the frame carries both; reply -> convertInvertData.</summary>
         [Fact]
         public void Invert_of_a_linked_output_pair()
         {
@@ -260,7 +260,7 @@ namespace LanleVio.Tests
             Assert.Equal(mode, device.m_ChanelEdit[other].invert);
         }
 
-        /// <summary>J31: 48V of an input (0 = on, after the user's Yes); reply 0x56 -> convert48VData.</summary>
+        /// <summary>48V of an input (0 = on, after the user's Yes); reply 0x56 -> convert48VData.</summary>
         [Fact]
         public void Phantom_power_of_an_input()
         {
@@ -276,7 +276,7 @@ namespace LanleVio.Tests
             Assert.Equal(scene[StandIn.Ch(0) + 83], device.m_ChanelEdit[0].DC48VFlag);
         }
 
-        /// <summary>J32: sensitivity of a linked input (0x51, partner set by the page); reply -> convertSensitiveData.</summary>
+        /// <summary>Sensitivity of a linked input (0x51, partner set by the page); reply -> convertSensitiveData.</summary>
         [Fact]
         public void Sensitivity_of_a_linked_input()
         {
@@ -296,7 +296,7 @@ namespace LanleVio.Tests
             Assert.Equal(v, device.m_ChanelEdit[other].sensitivityindex);
         }
 
-        /// <summary>J33: the Volume Priority box (0xA8); reply -> convertVolumePriority.</summary>
+        /// <summary>The Volume Priority box (0xA8); reply -> convertVolumePriority.</summary>
         [Fact]
         public void Volume_priority()
         {
@@ -310,7 +310,7 @@ namespace LanleVio.Tests
             Assert.Equal(v, device.VolPriority);
         }
 
-        /// <summary>J36: an input FBC button edits the FBC row (21) of the matrix (0x4E); reply -> convertMatrixData sets the selection.</summary>
+        /// <summary>An input FBC button edits the FBC row (21) of the matrix (0x4E); reply -> convertMatrixData sets the selection.</summary>
         [Fact]
         public void Fbc_selection_of_an_input()
         {
@@ -328,7 +328,7 @@ namespace LanleVio.Tests
             Assert.Equal(on, mx.Gain[row][pos]);
         }
 
-        /// <summary>Rule (J36): an output FBC button rides in byte 33 of the output's own row (column 21) and reads back as selection 12 + output.</summary>
+        /// <summary>Rule: an output FBC button rides in byte 33 of the output's own row (column 21) and reads back as selection 12 + output.</summary>
         [Fact]
         public void Fbc_selection_of_an_output_uses_column_21()
         {
@@ -411,7 +411,7 @@ namespace LanleVio.Tests
             Assert.Equal(levels, d.arrLevel[slot]);
         }
 
-        /// <summary>J37: the FBC gain slider (0x6E: bypass, gain, mode, release); only the reply (convertFbcSetData) sets the model gain.</summary>
+        /// <summary>The FBC gain slider (0x6E: bypass, gain, mode, release); only the reply (convertFbcSetData) sets the model gain.</summary>
         [Fact]
         public void Fbc_gain()
         {
@@ -425,7 +425,7 @@ namespace LanleVio.Tests
             Assert.Equal(v, device.fbc.gain);
         }
 
-        /// <summary>J38: DYN clears the dynamic FBC filters on the unit and keeps the static ones (0x70); reply -> convertFbcDynData.</summary>
+        /// <summary>DYN clears the dynamic FBC filters on the unit and keeps the static ones (0x70); reply -> convertFbcDynData.</summary>
         [Fact]
         public void Fbc_clear_dynamic_filters()
         {
@@ -441,7 +441,7 @@ namespace LanleVio.Tests
             Assert.Equal(scene[StandIn.FBC], device.fbc.stFliter);
         }
 
-        /// <summary>J39: an automix source button on an odd input (high nibble of 0x86); reply -> convertAutoMixerData.</summary>
+        /// <summary>An automix source button on an odd input (high nibble of 0x86); reply -> convertAutoMixerData.</summary>
         [Fact]
         public void Automix_source()
         {
@@ -458,7 +458,7 @@ namespace LanleVio.Tests
             Assert.Equal(cur, am.autoMix[index]);
         }
 
-        /// <summary>J40: the automix time slider (0x57: power, time); reply -> convertAutoMixerOtherData.</summary>
+        /// <summary>The automix time slider (0x57: power, time); reply -> convertAutoMixerOtherData.</summary>
         [Fact]
         public void Automix_active_time()
         {
@@ -473,7 +473,7 @@ namespace LanleVio.Tests
             Assert.Equal(scene[StandIn.AUTOMIX + 5], am.autoMixPower);
         }
 
-        /// <summary>Rule (J40 + J17): an active time of 100 ms steps or more, kept base 100 in the scene, reads back unchanged on a recall.</summary>
+        /// <summary>Rule: an active time of 100 ms steps or more, kept base 100 in the scene, reads back unchanged on a recall.</summary>
         [Fact]
         public void Automix_time_survives_a_recall()
         {
@@ -484,7 +484,7 @@ namespace LanleVio.Tests
             Assert.Equal(150, device.autoMix.autoMixTime);
         }
 
-        /// <summary>J41/J42: renaming a DCA group (NameWindow) and assigning channels (Set) both go as CMD_DCA_SET (0xB8); reply -> convertDcaSetting.</summary>
+        /// <summary>Renaming a DCA group (NameWindow) and assigning channels (Set) both go as CMD_DCA_SET (0xB8); reply -> convertDcaSetting.</summary>
         [Fact]
         public void Dca_rename_and_assign()
         {
@@ -509,7 +509,7 @@ namespace LanleVio.Tests
             Assert.Equal(name, devManager.strDcaNames[pos]);
         }
 
-        /// <summary>J43: the DCA fader (0xB9); reply -> convertDcaGain.</summary>
+        /// <summary>The DCA fader (0xB9); reply -> convertDcaGain.</summary>
         [Fact]
         public void Dca_gain()
         {
@@ -525,7 +525,7 @@ namespace LanleVio.Tests
             Assert.Equal(5, g.dcaSlidePos);
         }
 
-        /// <summary>J44: the DCA Mute button (0xBA); only the reply (convertDcaMute) sets the model.</summary>
+        /// <summary>The DCA Mute button (0xBA); only the reply (convertDcaMute) sets the model.</summary>
         [Fact]
         public void Dca_mute()
         {

@@ -23,7 +23,7 @@ namespace LanleVio.Tests
         static readonly ReceiveConverter recConverter = ReceiveConverter.getInstance();
         public DiscoveryTests(DeviceFixture fx) { this.fx = fx; }
 
-        /// <summary>J7 mode 0: the UDP scan finds the unit, the quick TCP session reads its records (as MainWindow joins them).</summary>
+        /// <summary>Mode 0: the UDP scan finds the unit, the quick TCP session reads its records (as MainWindow joins them).</summary>
         [Fact]
         public void Scan_finds_the_main_unit_and_its_sub_devices()
         {
@@ -33,7 +33,7 @@ namespace LanleVio.Tests
             Assert.Equal(5, devManager.devMap[DeviceFixture.DevIp].Count);
         }
 
-        /// <summary>J8 mode 0: TCP to port 5000, the heartbeat's 0x52 reply lists the sub-devices, which go online.</summary>
+        /// <summary>Mode 0: TCP to port 5000, the heartbeat's 0x52 reply lists the sub-devices, which go online.</summary>
         [Fact]
         public void Connect_mode0_heartbeat_reply_marks_sub_devices_online()
         {
@@ -53,7 +53,7 @@ namespace LanleVio.Tests
             Assert.All(subs, s => Assert.Equal(1, s.Online));
         }
 
-        /// <summary>J17 mode 0: CMD_RECALL, the 0x60 scene goes through convertAllSavePreset + convertCurrentSceneData (MainWindow ack 96).</summary>
+        /// <summary>Mode 0: CMD_RECALL, the 0x60 scene goes through convertAllSavePreset + convertCurrentSceneData (MainWindow ack 96).</summary>
         [Fact]
         public void Recall_mode0_brings_the_units_scene_into_the_device()
         {
@@ -66,7 +66,7 @@ namespace LanleVio.Tests
             Assert.Equal(77, main.matrix.Gain[2][5]);
         }
 
-        /// <summary>J14 mode 0: CMD_CONFIG_ID, reply 156 -> convertConfigIDData gives the unit and its sub-devices the new ID.</summary>
+        /// <summary>Mode 0: CMD_CONFIG_ID, reply 156 -> convertConfigIDData gives the unit and its sub-devices the new ID.</summary>
         [Fact]
         public void Config_id_mode0_changes_the_units_and_sub_devices_ids()
         {
@@ -91,7 +91,7 @@ namespace LanleVio.Tests
             finally { connect.FreshAckLock(false); }
         }
 
-        /// <summary>J15: sendStaticIp through UdpConn (bound to localIp:8000); the unit's reply has [10] = 188 and it keeps the new address.</summary>
+        /// <summary>SendStaticIp through UdpConn (bound to localIp:8000); the unit's reply has [10] = 188 and it keeps the new address.</summary>
         [Fact]
         public void Static_ip_is_answered_with_188_and_kept_by_the_unit()
         {
@@ -129,7 +129,7 @@ namespace LanleVio.Tests
             }
         }
 
-        /// <summary>J71 mode 0: CMD_RECALL addressed to a wall panel (FreshDevice(sub)) -> convertRcPageRecallData.</summary>
+        /// <summary>Mode 0: CMD_RECALL addressed to a wall panel (FreshDevice(sub)) -> convertRcPageRecallData.</summary>
         [Fact]
         public void Sub_device_recall_reads_the_panels_settings()
         {
@@ -149,7 +149,7 @@ namespace LanleVio.Tests
             Assert.Equal(System.Text.Encoding.ASCII.GetString(s.Recall, s.NameAt, 16).Trim('\0', ' '), panel.DeviceName);
         }
 
-        /// <summary>J76 mode 0: CMD_LOAD_RcPage uploads the panel's selections; the unit acks 93 and a recall reads them back.</summary>
+        /// <summary>Mode 0: CMD_LOAD_RcPage uploads the panel's selections; the unit acks 93 and a recall reads them back.</summary>
         [Fact]
         public void Sub_device_upload_is_acked_and_read_back()
         {
@@ -174,7 +174,7 @@ namespace LanleVio.Tests
             finally { lock (fx.Dev) before.CopyTo(s.Recall, 0); command.FreshDevice(main); }
         }
 
-        /// <summary>J80/J81 mode 0: CMD_SUB_LOCK (reply 178 -> convertSubLock) and CMD_RPM_NEW_PASS (reply 192 -> convertRpmNewPass).</summary>
+        /// <summary>Mode 0: CMD_SUB_LOCK (reply 178 -> convertSubLock) and CMD_RPM_NEW_PASS (reply 192 -> convertRpmNewPass).</summary>
         [Fact]
         public void Sub_device_lock_and_paging_station_password()
         {
@@ -203,7 +203,7 @@ namespace LanleVio.Tests
             }
         }
 
-        /// <summary>J7 mode 1: DANTE_ALL_INFO on the group, the 0x03 replies through DanteReceiveConverter.ConvertBytes fill devMap/listMainDev.</summary>
+        /// <summary>Mode 1: DANTE_ALL_INFO on the group, the 0x03 replies through DanteReceiveConverter.ConvertBytes fill devMap/listMainDev.</summary>
         [Fact]
         public void Scan_mode1_finds_the_unit_and_its_sub_devices()
         {
@@ -216,7 +216,7 @@ namespace LanleVio.Tests
             Assert.Equal(5, devManager.devMap[DeviceFixture.DevIp].Count);
         }
 
-        /// <summary>J17 mode 1: CMD_RECALL + CheckResend(0); the scene comes back in 9 cut packets, is reassembled and reaches the Device.</summary>
+        /// <summary>Mode 1: CMD_RECALL + CheckResend(0); the scene comes back in 9 cut packets, is reassembled and reaches the Device.</summary>
         [Fact]
         public void Recall_mode1_reassembles_the_cut_scene()
         {
@@ -231,7 +231,7 @@ namespace LanleVio.Tests
             Assert.True(SpinWait.SpinUntil(() => !danteConn.getResendFlag(0), 2000));
         }
 
-        /// <summary>J83 mode 1: DanteRoutPage's single route (0x8D, echoed -> convertDanteRoutSingleData).</summary>
+        /// <summary>Mode 1: DanteRoutPage's single route (0x8D, echoed -> convertDanteRoutSingleData).</summary>
         [Fact]
         public void Dante_single_route_is_echoed_into_the_device()
         {
@@ -243,7 +243,7 @@ namespace LanleVio.Tests
             Assert.Equal("D-OUT04@@" + me, main.routConnDevInfo[1]);
         }
 
-        /// <summary>J82/J83 mode 1: CMD_CHANGE_ALL_ROUT saves all 8 routes; CMD_DANTE_ROUT_RECALL reads the 697-byte table back in 2 cut packets.</summary>
+        /// <summary>Mode 1: CMD_CHANGE_ALL_ROUT saves all 8 routes; CMD_DANTE_ROUT_RECALL reads the 697-byte table back in 2 cut packets.</summary>
         [Fact]
         public void Dante_routes_saved_and_read_back()
         {

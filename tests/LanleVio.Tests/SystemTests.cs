@@ -13,7 +13,7 @@ using Xunit;
 
 namespace LanleVio.Tests
 {
-    /// <summary>Main-unit system settings, presets and files (jobs 9-11, J19, J34/35, J78) over the TCP session.</summary>
+    /// <summary>Main-unit system settings, presets and files over the TCP session.</summary>
     [Collection("device")]
     public class SystemTests : IDisposable
     {
@@ -90,7 +90,7 @@ namespace LanleVio.Tests
             connect.FreshAckLock(false);
         }
 
-        /// <summary>J45/J46: SystemPage writes control mode, level, priority and input gain into the Gpi, then CMD_GPI; reply 157 reads both GPIs back.</summary>
+        /// <summary>SystemPage writes control mode, level, priority and input gain into the Gpi, then CMD_GPI; reply 157 reads both GPIs back.</summary>
         [Fact]
         public void Gpi_settings_reach_the_unit_and_its_reply_sets_the_model()
         {
@@ -105,7 +105,7 @@ namespace LanleVio.Tests
             Assert.Equal(new[] { 3, 2, 100, 1, 2 }, new[] { gpi.ctrl, gpi.inLevel, gpi.inGain, gpi.priority, devManager.broadPriority });
         }
 
-        /// <summary>J47: an output-gain slider sends its value in the data array only; the model takes it from the reply.</summary>
+        /// <summary>An output-gain slider sends its value in the data array only; the model takes it from the reply.</summary>
         [Fact]
         public void Gpi_output_gain_comes_into_the_model_from_the_reply()
         {
@@ -121,7 +121,7 @@ namespace LanleVio.Tests
             Assert.Equal(v, gpi.outGains[5]);
         }
 
-        /// <summary>J48: relay combo (indexes from 16 map down), CMD_RELAY_CTRL, reply 109 into relayCtrl.</summary>
+        /// <summary>Relay combo (indexes from 16 map down), CMD_RELAY_CTRL, reply 109 into relayCtrl.</summary>
         [Fact]
         public void Relay_control_reaches_the_unit_and_its_reply_sets_the_model()
         {
@@ -135,7 +135,7 @@ namespace LanleVio.Tests
             Assert.Equal(2, device.relayCtrl_1);
         }
 
-        /// <summary>J49: EmergencyWindow Save (CMD_EMG_OUT) and Load (CMD_EMG_RECALL), both answered by 0xAC into emgOutSel and expBuffer.</summary>
+        /// <summary>EmergencyWindow Save (CMD_EMG_OUT) and Load (CMD_EMG_RECALL), both answered by 0xAC into emgOutSel and expBuffer.</summary>
         [Fact]
         public void Emergency_zones_are_saved_to_the_unit_and_loaded_back()
         {
@@ -165,7 +165,7 @@ namespace LanleVio.Tests
             recConverter.convertEmergencyOutData(r[5] * 0x100 + r[6], Dev(r), DeviceFixture.DevIp, r);
         }
 
-        /// <summary>J50: NameWindow(DEV) sends CMD_CHANGE_DEV_NAME; reply 88 renames the unit and the connected device.</summary>
+        /// <summary>NameWindow(DEV) sends CMD_CHANGE_DEV_NAME; reply 88 renames the unit and the connected device.</summary>
         [Fact]
         public void Renaming_the_main_unit_reaches_it_and_the_reply_renames_the_model()
         {
@@ -177,7 +177,7 @@ namespace LanleVio.Tests
             Assert.Equal("HALL-A", devManager.curDevice.DeviceName);
         }
 
-        /// <summary>J19: NameWindow(CHANNEL) on an output sends CMD_CHANGE_CH_NAME (number 1-12 + side); reply 90 sets strChNames.</summary>
+        /// <summary>NameWindow(CHANNEL) on an output sends CMD_CHANGE_CH_NAME (number 1-12 + side); reply 90 sets strChNames.</summary>
         [Fact]
         public void Renaming_an_output_channel_reaches_the_unit_and_the_reply_sets_the_name()
         {
@@ -202,7 +202,7 @@ namespace LanleVio.Tests
             connect.FreshAckLock(false);
         }
 
-        /// <summary>J52: Restore Default resets the settings but keeps the unit's name and passwords.</summary>
+        /// <summary>Restore Default resets the settings but keeps the unit's name and passwords.</summary>
         [Fact]
         public void Restore_default_resets_settings_but_keeps_name_and_passwords()
         {
@@ -218,7 +218,7 @@ namespace LanleVio.Tests
             Assert.Equal("Default", device.CurPresetName);
         }
 
-        /// <summary>J53: Factory Reset also resets the name, the passwords and the stored presets.</summary>
+        /// <summary>Factory Reset also resets the name, the passwords and the stored presets.</summary>
         [Fact]
         public void Factory_reset_also_resets_name_passwords_and_presets()
         {
@@ -235,7 +235,7 @@ namespace LanleVio.Tests
             Assert.Equal("0000", device.norpwd);
         }
 
-        /// <summary>J54: PasswordWindow (admin) checks the current password, sends CMD_Lock(0, new, user); reply 137 stores both.</summary>
+        /// <summary>PasswordWindow (admin) checks the current password, sends CMD_Lock(0, new, user); reply 137 stores both.</summary>
         [Fact]
         public void Changing_the_admin_password_reaches_the_unit_and_the_reply_stores_it()
         {
@@ -250,7 +250,7 @@ namespace LanleVio.Tests
             recConverter.convertLockData(Send(command.CMD_Lock(0, Ascii(old), Ascii(device.norpwd)), 0x89));
         }
 
-        /// <summary>J55: Lock System sends CMD_Lock(1, password, user password); reply 137 sets lockFlag.</summary>
+        /// <summary>Lock System sends CMD_Lock(1, password, user password); reply 137 sets lockFlag.</summary>
         [Fact]
         public void Locking_the_system_reaches_the_unit_and_sets_the_lock_flag()
         {
@@ -263,7 +263,7 @@ namespace LanleVio.Tests
             device.lockFlag = 0;
         }
 
-        /// <summary>J56: a locked unit recalls lockFlag 1 (LockWindow shows); the right password sends CMD_Lock(0, ...) and the reply clears it.</summary>
+        /// <summary>A locked unit recalls lockFlag 1 (LockWindow shows); the right password sends CMD_Lock(0, ...) and the reply clears it.</summary>
         [Fact]
         public void A_locked_unit_is_unlocked_with_its_password()
         {
@@ -278,7 +278,7 @@ namespace LanleVio.Tests
             Assert.Equal(0, device.lockFlag);
         }
 
-        /// <summary>J57: Default Preset On Boot toggles PowOnOff and sends CMD_DEF_POWER; reply 166 sets PowOnOff and cusPrePos.</summary>
+        /// <summary>Default Preset On Boot toggles PowOnOff and sends CMD_DEF_POWER; reply 166 sets PowOnOff and cusPrePos.</summary>
         [Fact]
         public void Default_preset_on_boot_is_switched_on_at_the_unit()
         {
@@ -294,7 +294,7 @@ namespace LanleVio.Tests
             Assert.Equal(2, device.preset.cusPrePos);
         }
 
-        /// <summary>J58: Save preset on the device (CMD_SAVE_PRESET); the preset-name reply 97 names the slot.</summary>
+        /// <summary>Save preset on the device (CMD_SAVE_PRESET); the preset-name reply 97 names the slot.</summary>
         [Fact]
         public void Saving_a_preset_on_the_device_stores_it_and_names_the_slot()
         {
@@ -306,7 +306,7 @@ namespace LanleVio.Tests
             Assert.Equal("T3SAVE", device.preset.sendDevPreNames[2]);
         }
 
-        /// <summary>J60: Load a device preset (CMD_LOAD_PRESET); the scene reply 96 brings its settings into the model.</summary>
+        /// <summary>Load a device preset (CMD_LOAD_PRESET); the scene reply 96 brings its settings into the model.</summary>
         [Fact]
         public void Loading_a_device_preset_recalls_its_settings()
         {
@@ -321,7 +321,7 @@ namespace LanleVio.Tests
             Assert.Equal("T3LOAD", device.CurPresetName);
         }
 
-        /// <summary>J62: Delete a device preset (CMD_DELETE_PRESET); the name reply 97 clears the slot's name.</summary>
+        /// <summary>Delete a device preset (CMD_DELETE_PRESET); the name reply 97 clears the slot's name.</summary>
         [Fact]
         public void Deleting_a_device_preset_clears_it()
         {
@@ -332,7 +332,7 @@ namespace LanleVio.Tests
             Assert.Equal(Preset.EMP, device.preset.sendDevPreNames[5]); // the slot reads as empty again
         }
 
-        /// <summary>J63/J64: Set Default marks a stored preset (CMD_DEF_POWER, reply 166 sets cusPrePos); Load Default loads that slot.</summary>
+        /// <summary>Set Default marks a stored preset (CMD_DEF_POWER, reply 166 sets cusPrePos); Load Default loads that slot.</summary>
         [Fact]
         public void A_preset_marked_default_is_loaded_by_load_default()
         {
@@ -350,7 +350,7 @@ namespace LanleVio.Tests
             Assert.Equal(9, device.relayCtrl_1);
         }
 
-        /// <summary>J65: Copy an output's settings to another output (CMD_COPY, side 1); the scene reply updates the target channel.</summary>
+        /// <summary>Copy an output's settings to another output (CMD_COPY, side 1); the scene reply updates the target channel.</summary>
         [Fact]
         public void Copying_an_output_channel_copies_its_settings_to_the_target()
         {
@@ -367,7 +367,7 @@ namespace LanleVio.Tests
             Assert.Equal(77, device.m_ChanelEdit[16].chGain);
         }
 
-        /// <summary>J67: Import Memory reads a memory file and sends it block by block (0x69, reply 0x6A = next block),
+        /// <summary>Import Memory reads a memory file and sends it block by block (0x69, reply 0x6A = next block),
         /// then the file's emergency tables (CMD_EMG_OUT x2) and a recall.</summary>
         [Fact]
         public void A_memory_file_is_imported_back_into_the_unit()
@@ -378,8 +378,8 @@ namespace LanleVio.Tests
             fx.Dev.Presets[0] = preset;
             Scene[StandIn.RELAY] = 12;
             fx.Dev.Emergency[0][5] = 1;
-            Emergency(Send(command.CMD_EMG_RECALL(device, 0), 0xAC)); // J17 recall puts the emergency tables into expBuffer
-            // The file as Export Memory (J66) leaves it: convertExport2PcData puts the export frame of slot k at (k-1)*4494 and
+            Emergency(Send(command.CMD_EMG_RECALL(device, 0), 0xAC)); // the recall puts the emergency tables into expBuffer
+            // The file as Export Memory leaves it: convertExport2PcData puts the export frame of slot k at (k-1)*4494 and
             // the current scene (k = 0) at 16*4494. That converter names the page type SaveLoadCopyPage, which Mono cannot
             // load, so the unit's export frames are placed here.
             for (int k = 0; k <= count; k++)
@@ -428,7 +428,7 @@ namespace LanleVio.Tests
             Assert.Equal(12, device.relayCtrl_1);
         }
 
-        /// <summary>J34/J35: Save DSP writes the whole Device (with chPos) to a file; Load DSP sends the file channel's 10 EQ bands
+        /// <summary>Save DSP writes the whole Device (with chPos) to a file; Load DSP sends the file channel's 10 EQ bands
         /// to the selected output (EQ_DSP_PRESET, 0xC1).</summary>
         [Fact]
         public void A_saved_channel_dsp_file_loads_into_the_selected_output()
@@ -450,7 +450,7 @@ namespace LanleVio.Tests
             Assert.Equal(new byte[] { 2, 50, 20, 1, 23, 1 }, Scene.Skip(o).Take(6));
         }
 
-        /// <summary>J59/J61: a preset file saved on the PC (Device with channel/DCA names) is loaded with CMD_PC_PRESET_LOAD
+        /// <summary>A preset file saved on the PC (Device with channel/DCA names) is loaded with CMD_PC_PRESET_LOAD
         /// carrying its settings and the file name as preset name, then CMD_VOL_PRIORITY; the scene reply updates the model.</summary>
         [Fact]
         public void A_preset_file_from_the_pc_loads_into_the_unit()
@@ -500,7 +500,7 @@ namespace LanleVio.Tests
                 foreach (AllPresetBean b in devManager.allPreLists.Where(b => b.AppId == d.AppId)) { b.DevList.Add(d); d.IsRecall = d.IsLoad = false; }
         }
 
-        /// <summary>J68/J69: Save All recalls the connected unit (IsRecall), writes the answered devices as List&lt;Device&gt;;
+        /// <summary>Save All recalls the connected unit (IsRecall), writes the answered devices as List&lt;Device&gt;;
         /// Load All reads the file and sends each matrix with CMD_PC_PRESET_LOAD (IsLoad from the scene reply).</summary>
         [Fact]
         public void Save_all_file_loads_all_back_into_the_unit()
@@ -544,7 +544,7 @@ namespace LanleVio.Tests
             }
         }
 
-        /// <summary>J68 with a sub-device: the touch panel's recall reply during Save All (sub case 96) must leave the
+        /// <summary>Save All with a sub-device: the touch panel's recall reply during Save All (sub case 96) must leave the
         /// converter on the connected matrix, so later replies (here relay 109) still land in its model.</summary>
         [Fact]
         public void After_a_sub_device_recall_in_save_all_replies_still_reach_the_matrix()
@@ -574,7 +574,7 @@ namespace LanleVio.Tests
             }
         }
 
-        /// <summary>J78: RcPage Save to PC writes a SubSerializable; read back and uploaded (CMD_LOAD_RcPage to the panel,
+        /// <summary>RcPage Save to PC writes a SubSerializable; read back and uploaded (CMD_LOAD_RcPage to the panel,
         /// then CMD_RECALL), the panel holds the file's data and its recall reply sets the model.</summary>
         [Fact]
         public void A_wall_panel_file_round_trips_through_the_panel()
