@@ -111,6 +111,7 @@ namespace LanleVio.Tests
         {
             int ch = 16, other = 17, link = device.m_ChanelEdit[ch].link == 0 ? 1 : 0;
             device.m_ChanelEdit[other].chGain = Other(device.m_ChanelEdit[ch].chGain, 90, 110);
+            device.m_ChanelEdit[other].eqAll_bypas = device.m_ChanelEdit[ch].eqAll_bypas == 0 ? 1 : 0;
             // GainPage.Single_Link_Click
             byte[] r = Send(command.Cmd_Link(ch, link), 0xB5);
             Assert.Equal(link, scene[StandIn.LINK + ch]);
@@ -119,6 +120,7 @@ namespace LanleVio.Tests
             Assert.Equal(link, device.m_ChanelEdit[ch].link);
             Assert.Equal(link, device.m_ChanelEdit[other].link);
             Assert.Equal(device.m_ChanelEdit[ch].chGain, device.m_ChanelEdit[other].chGain);
+            Assert.Equal(device.m_ChanelEdit[ch].eqAll_bypas, device.m_ChanelEdit[other].eqAll_bypas);
         }
 
         /// <summary>A frequency spinner on an output band (0x46, freq split base 100); reply -> convertEQData.</summary>
