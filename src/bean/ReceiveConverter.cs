@@ -419,9 +419,11 @@ namespace LanleVio.bean
         /// <param name="datas"></param>
         public void convertDevPresetNameData(DispatcherObject obj, int appID, int devID, byte[] datas)
         {
+            Device device = this.device;
             if (devManager.isSaveAll)
             {
                 device = devManager.GetDevFromAllSave(appID, devID);
+                if (device == null) return;
             }
             ConsoleUtil.Log(device.GetHashCode() + "");
             Preset preset = device.preset;
@@ -1465,9 +1467,8 @@ namespace LanleVio.bean
             }
             else {
                 device = devManager.GetDevFromAppID(appId, devId);
-
-                if (device == null) return;
             }
+            if (device == null) return;
 
             byte[] names = new byte[16];
             for (int i = 15, j = 0; i < 15 + 16; i++, j++) {

@@ -544,15 +544,16 @@ namespace LanleVio.Tests
             }
         }
 
-        /// <summary>Save All with a sub-device: the touch panel's recall reply during Save All (sub case 96) must leave the
-        /// converter on the connected matrix, so later replies (here relay 109) still land in its model.</summary>
+        /// <summary>Save All with a sub-device: the touch panel's recall reply during Save All (sub case 96), and the unit's
+        /// preset names (97) and the I/O box's name (sub case 3) from outside the list, must leave the converter on the
+        /// connected matrix, so later replies (here relay 109) still land in its model.</summary>
         [Fact]
         public void After_a_sub_device_recall_in_save_all_replies_still_reach_the_matrix()
         {
             try
             {
-                AllSave(true, devManager.devMap[devManager.curDevice.Ip]);
                 Device touch = devManager.devMap[DeviceFixture.DevIp].First(d => d.AppId == DeviceManager.RVC100D_ID);
+                AllSave(true, new[] { touch });
                 command.FreshDevice(touch); // SendRecallDelay
                 connect.NotifySendThread(command.CMD_RECALL(touch));
                 byte[] r = Wait(0x60, StandIn.APP_TOUCH);
@@ -562,6 +563,11 @@ namespace LanleVio.Tests
                 recConverter.convertRctPageRecallData(fx.Ui, r[5] * 0x100 + r[6], Dev(r), r);
                 Assert.True(touch.IsRecall);
                 command.FreshDevice(device);
+                Names(Send(command.CMD_DELETE_PRESET(23), 0x61));
+                connect.NotifySendThread(command.DETECT_ALL_INFO(devManager.logo));
+                r = Wait(3, StandIn.APP_IO);
+                recConverter.convertSubDevNameData(fx.Ui, DeviceManager.RIO_200_ID, Dev(r), r);
+                fx.Flush();
                 r = Send(command.CMD_RELAY_CTRL(3, device.relayCtrl_2), 0x6D);
                 device.relayCtrl_1 = 0;
                 recConverter.convertSysRelayData(r);
