@@ -609,8 +609,8 @@ namespace LanleVio.bean
                 int flagIndex = index + 256;
 
                 for (int i = 0; i < 8; i++) {
-                    device.thirdSetData[i] = datas[flagIndex];
-                    ConsoleUtil.Log("third[i]========" + i + "====status====" + device.thirdSetData[i]);
+                    navDev.thirdSetData[i] = datas[flagIndex];
+                    ConsoleUtil.Log("third[i]========" + i + "====status====" + navDev.thirdSetData[i]);
                     flagIndex++;
                 }
 
@@ -675,6 +675,9 @@ namespace LanleVio.bean
                                         }
                                         else
                                         {
+                                            // a table of its own for each source device
+                                            tempDevDatas = new int[8][];
+                                            for (int k = 0; k < 8; k++) tempDevDatas[k] = new int[8];
                                             tempDevDatas[i][chIndex[i]] = 1;
                                             navDev.danteRoutDic.Add(outDev.DeviceId, tempDevDatas);
                                             ConsoleUtil.Log("not navDev.danteRoutDic.ContainsKey(outDev.DeviceId)");
@@ -744,7 +747,7 @@ namespace LanleVio.bean
         public Device GetDeviceFromID(int id)
         {
             string strDevId = "";
-            if (id < 900) strDevId = "0" + id;
+            if (id < 1000) strDevId = id.ToString("D4");
             else strDevId = "" + id;
             for (int i = 0; i < devManager.listMainDev.Count(); i++)
             {
@@ -762,7 +765,7 @@ namespace LanleVio.bean
         public Device GetRoutDeviceFromID(int id)
         {
             string strDevId = "";
-            if (id < 900) strDevId = "0" + id;
+            if (id < 1000) strDevId = id.ToString("D4");
             else strDevId = "" + id;
             for (int i = 0; i < devManager.routDevList.Count(); i++)
             {

@@ -243,28 +243,46 @@ namespace LanleVio.Tests
             Assert.Equal("D-OUT04@@" + me, main.routConnDevInfo[1]);
         }
 
-        /// <summary>Mode 1: CMD_CHANGE_ALL_ROUT saves all 8 routes; CMD_DANTE_ROUT_RECALL reads the 697-byte table back in 2 cut packets.</summary>
+        /// <summary>Mode 1: CMD_CHANGE_ALL_ROUT saves all 8 routes; CMD_DANTE_ROUT_RECALL reads the 697-byte table back in 2 cut packets.
+        /// A route from a second unit (ID 0900) is read into a table of its own.</summary>
         [Fact]
         public void Dante_routes_saved_and_read_back()
         {
             Device main = ConnectDante(fx);
             fx.Dev.DanteName = devManager.danteName;
             string me = devManager.danteName + "-" + Convert.ToInt32(main.StrDevId);
+            var far = new Device { AppId = DeviceManager.A8_ID, Ip = "127.0.0.9", HDevId = 9, DeviceId = 9, StrDevId = "0900" };
             var status = new int[8];
             var devs = new string[8];
             var chs = new string[8];
             status[6] = 1; devs[6] = me; chs[6] = "D-OUT02";
+            status[3] = 1; devs[3] = devManager.danteName + "-" + Convert.ToInt32(far.StrDevId); chs[3] = "D-OUT05";
             var pages = new Pages(PageType.DANTE_ROUT_PAGE);
-            danteConn.NotifySendMulThread(command.CMD_CHANGE_ALL_ROUT(main, status, devs, chs));
-            Thread.Sleep(600);
-            danteConn.NotifySendThread(command.CMD_DANTE_ROUT_RECALL());
-            danteConn.CheckResend(11, command.CMD_DANTE_ROUT_RECALL(), 4000);
-            pages.Wait(PageType.DANTE_ROUT_PAGE, MsgWhat.AS_DANTE_ROUT_AUTO_MAP_SERACH);
-            Assert.Equal("D-OUT02", main.RoutChName[6]);
-            Assert.Equal(me, main.RoutDevName[6]);
-            Assert.Equal("", main.RoutChName[0]);
-            Assert.Equal(1, main.danteRoutDic[main.DeviceId][6][1]);
-            Assert.True(SpinWait.SpinUntil(() => !danteConn.getResendFlag(11), 2000));
+            main.ClearRoutDic();
+            danteConn.FreshAckLock(true);
+            try
+            {
+                danteConn.NotifySendMulThread(command.CMD_CHANGE_ALL_ROUT(main, status, devs, chs));
+                Thread.Sleep(600); // the group is quiet before the second unit joins the list the receive thread reads
+                devManager.listMainDev.Add(far);
+                danteConn.NotifySendThread(command.CMD_DANTE_ROUT_RECALL());
+                danteConn.CheckResend(11, command.CMD_DANTE_ROUT_RECALL(), 4000);
+                pages.Wait(PageType.DANTE_ROUT_PAGE, MsgWhat.AS_DANTE_ROUT_AUTO_MAP_SERACH);
+                Assert.Equal("D-OUT02", main.RoutChName[6]);
+                Assert.Equal(me, main.RoutDevName[6]);
+                Assert.Equal("", main.RoutChName[0]);
+                Assert.Equal(1, main.danteRoutDic[main.DeviceId][6][1]);
+                Assert.Equal(1, main.danteRoutDic[far.DeviceId][3][4]);
+                Assert.Equal(0, main.danteRoutDic[far.DeviceId][6].Sum());
+                Assert.Equal(0, main.danteRoutDic[main.DeviceId][3].Sum());
+                Assert.True(SpinWait.SpinUntil(() => !danteConn.getResendFlag(11), 2000));
+            }
+            finally
+            {
+                devManager.listMainDev.Remove(far);
+                danteConn.FreshAckLock(false);
+            }
         }
+
     }
 }

@@ -283,6 +283,7 @@ namespace LanleVio.Tests
             Conn.mode = Conn.DANTE;
             DanteUp(fx);
             if (Main() == null || devManager.devMap[DeviceFixture.DevIp].Count != 5) ScanDante(fx);
+            DanteUp(fx); // a scan reply read while the dispatcher adds a device can close the link; connecting again opens it
             Device main = Select(Main());
             danteConn.ResetDevList(devManager.devMap[main.Ip]);
             return main;
