@@ -1060,9 +1060,9 @@ namespace LanleVio.bean
         /// </summary>
         public void IdentyOnlineStatus() {
             Device device = devManager.GetMainDev(devManager.curDevPos);
-            device.Ack = 0;
             if (device != null)
             {
+                device.Ack = 0;
                 if (devManager.devMap.ContainsKey(device.Ip))
                 {
                     ObservableCollection<Device> list = devManager.devMap[device.Ip];
@@ -1210,7 +1210,7 @@ namespace LanleVio.bean
         /// <param name="datas"></param>
         public void convertDanteDevStatus(int appId, int devId, string ip, byte[] datas) {
             Device device = devManager.GetMainDevFromID(appId, devId, ip);
-
+            if (device == null) return;
             int index = 11;
             for (int i = 0; i < 8; i++) {
                 device.thirdSetData[i] = datas[index++];
@@ -1544,6 +1544,7 @@ namespace LanleVio.bean
         {
             Device device = devManager.GetDevFromAppID(appId, devId);
             int info = datas[11];
+            if (device == null) return info;
             device.lockMode = (info >> 4);
             device.lockFlag = (info & 0x0F);
             device.tempLockFlag = (info & 0x0F);

@@ -187,6 +187,11 @@ namespace LanleVio.Tests
                 recConverter.convertSubLock(l, DeviceManager.RVA_200_ID, l[7] + l[8]);
                 Assert.Equal(1, panel.lockMode);
                 Assert.Equal(1, panel.lockFlag);
+                var list = devManager.devMap[DeviceFixture.DevIp];
+                int at = list.IndexOf(panel);
+                list.Remove(panel); // DeviceInfoPage's Delete on the panel's row, then the panel's reply comes in
+                try { Assert.Equal(l[11], recConverter.convertSubLock(l, DeviceManager.RVA_200_ID, l[7] + l[8])); }
+                finally { list.Insert(at, panel); }
                 Pick(pager);
                 byte[] p = SubAsk(pager, command.CMD_RPM_NEW_PASS(pager, new byte[] { (byte)'4', (byte)'3', (byte)'2', (byte)'1' }), Command.F_RPM_NEW_PASS);
                 recConverter.convertRpmNewPass(p, p[7] + p[8]);
