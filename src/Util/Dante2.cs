@@ -194,7 +194,7 @@ namespace LanleVio.Util
             {
                 if (client != null)
                 {
-                    client.Client.Shutdown(SocketShutdown.Both);
+                    if (client.Client.Connected) client.Client.Shutdown(SocketShutdown.Both);
                     client.Client.Close();
                     client.Client.Dispose();
                     client = null;

@@ -518,8 +518,8 @@ namespace LanleVio.Util
             {
                 if (client != null)
                 {
-                    client.DropMulticastGroup(IPAddress.Parse(mulcaticastIP));
-                    client.Client.Shutdown(SocketShutdown.Both);
+                    client.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.DropMembership, new MulticastOption(IPAddress.Parse(mulcaticastIP), IPAddress.Parse(pcAddress)));
+                    if (client.Client.Connected) client.Client.Shutdown(SocketShutdown.Both);
                     client.Client.Close();
                     client.Client.Dispose();
                     conn = false;

@@ -274,7 +274,7 @@ namespace LanleVio.util
             {
                 if (client != null)
                 {
-                    client.Client.Shutdown(SocketShutdown.Both);
+                    if (client.Client.Connected) client.Client.Shutdown(SocketShutdown.Both);
                     client.Client.Close();
                     client.Client.Dispose();
                     client = null;

@@ -289,5 +289,27 @@ namespace LanleVio.Tests
             }
         }
 
+        /// <summary>Back to mode 1 after a mode change (MainWindow closes the multicast socket, initDante opens a new one):
+        /// the echo of one route change comes in once.</summary>
+        [Fact]
+        public void Dante_socket_opened_again_hears_each_reply_once()
+        {
+            Device main = ConnectDante(fx);
+            danteConn.closeSocket();
+            Thread.Sleep(500);
+            DanteUp(fx);
+            int n = 0;
+            DanteConn.onReceive h = (ip, d, e) => { if (d.Length > 12 && d[10] == 0x8D) Interlocked.Increment(ref n); };
+            danteConn.onReceiveEvent += h;
+            try
+            {
+                string me = devManager.danteName + "-" + Convert.ToInt32(main.StrDevId);
+                danteConn.NotifySendThread(command.CMD_CHANGE_DAN_ROUT(main, 1, 1, "D-OUT04", me));
+                Assert.True(SpinWait.SpinUntil(() => Volatile.Read(ref n) >= 1, 5000));
+                Thread.Sleep(500);
+                Assert.Equal(1, n);
+            }
+            finally { danteConn.onReceiveEvent -= h; }
+        }
     }
 }

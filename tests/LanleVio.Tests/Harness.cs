@@ -129,6 +129,7 @@ namespace LanleVio.Tests
         static readonly Command command = Command.getInstance();
         static readonly ReceiveConverter recConverter = ReceiveConverter.getInstance();
         static readonly Frames danteFrames = new Frames();
+        static bool danteFed;
 
 
         internal static void ScanTcp(DeviceFixture fx)
@@ -251,6 +252,8 @@ namespace LanleVio.Tests
             if (danteConn.conn) return;
             danteConn.init(devManager.localIp);
             danteConn.StartConnect(true);
+            if (danteFed) return; // one handler, as MainWindow.ReleaseDante takes the old one off before initDante adds it again
+            danteFed = true;
             danteConn.onReceiveEvent += (ip, d, e) =>
             {
                 if (Conn.mode != Conn.DANTE) return;
