@@ -1287,6 +1287,7 @@ namespace LanleVio.page
             {
                 tempEq = copyData2TempEq(false, 0, freqindex, gaindex, tempEq, srcEq);
             }
+            else return;
             devManager.clickType = DeviceManager.FFT_EQ;
             devManager.tempSendData = command.EQ_DSP(tempEq, device.chPos, pkindex);
             if (Conn.mode == 0)
