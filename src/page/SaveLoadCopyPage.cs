@@ -1029,6 +1029,10 @@ namespace LanleVio.page
             {
                 MessageBox.Show("Current mode is demo , no real device to delete");
             }
+            else if (prePos < 0)
+            {
+                MessageBox.Show("Please select one preset to delete first !");
+            }
             else
             {
                 Preset preset = device.preset;
