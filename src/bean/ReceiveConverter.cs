@@ -604,7 +604,6 @@ namespace LanleVio.bean
 
                 string[] outName = new string[8];
                 int[] outIndex = new int[8];
-                int[][] tempDevDatas = new int[8][];
 
                 int flagIndex = index + 256;
 
@@ -616,7 +615,6 @@ namespace LanleVio.bean
 
                 for (int i = 0; i < 8; i++)
                 {
-                    tempDevDatas[i] = new int[8];
                     outName[i] = "";
                     for (int j = 0; j < 32; j++)
                     {
@@ -676,7 +674,7 @@ namespace LanleVio.bean
                                         else
                                         {
                                             // a table of its own for each source device
-                                            tempDevDatas = new int[8][];
+                                            int[][] tempDevDatas = new int[8][];
                                             for (int k = 0; k < 8; k++) tempDevDatas[k] = new int[8];
                                             tempDevDatas[i][chIndex[i]] = 1;
                                             navDev.danteRoutDic.Add(outDev.DeviceId, tempDevDatas);
@@ -746,9 +744,7 @@ namespace LanleVio.bean
         /// <returns></returns>
         public Device GetDeviceFromID(int id)
         {
-            string strDevId = "";
-            if (id < 1000) strDevId = id.ToString("D4");
-            else strDevId = "" + id;
+            string strDevId = id.ToString("D4");
             for (int i = 0; i < devManager.listMainDev.Count(); i++)
             {
                 Device device = devManager.listMainDev[i];
@@ -764,9 +760,7 @@ namespace LanleVio.bean
         /// <returns></returns>
         public Device GetRoutDeviceFromID(int id)
         {
-            string strDevId = "";
-            if (id < 1000) strDevId = id.ToString("D4");
-            else strDevId = "" + id;
+            string strDevId = id.ToString("D4");
             for (int i = 0; i < devManager.routDevList.Count(); i++)
             {
                 Device device = devManager.routDevList[i];
