@@ -296,7 +296,7 @@ namespace LanleVio.Tests
         {
             Device main = ConnectDante(fx);
             danteConn.closeSocket();
-            Thread.Sleep(500);
+            Thread.Sleep(500); // the closed socket's receive callback ends (and calls closeSocket) before the next connect
             DanteUp(fx);
             int n = 0;
             DanteConn.onReceive h = (ip, d, e) => { if (d.Length > 12 && d[10] == 0x8D) Interlocked.Increment(ref n); };
